@@ -13,6 +13,8 @@ public class Constants
 	public static bool ON_SCREEN_DEBUG = false;
 	
 	public static int FPS = 60;
+
+	public const string POOL_MARKERS = StringsFactory.POOL_MARKERS;
 	
 	public static bool ON_SCREEN_RESOURCE = false; //shake resources on screen to test
 	public static bool ON_SCREEN_HINT = false; //testmode, spawns hints on screen for us

@@ -1382,7 +1382,7 @@ public class Digger : MonoBehaviour {
         }
         else {
             monster.ResolveAlert(null);
-			StaticCoroutine.DoCoroutine(EffectsManager.HealthBar(this.gameObject, maxHp, hp));
+			StaticCoroutine.DoCoroutine(EffectsManager.HealthBar(this.gameObject, maxHp, hp, true));
 
             // The tile below, or above when there is none, supplies the light gradient the
             // monster's sprite is restored to after the red blink.
@@ -1450,7 +1450,7 @@ public class Digger : MonoBehaviour {
         Singleton<GameManager>.Instance.UnmarkAsInitialized();
         Singleton<GameManager>.Instance.tutorialHandler.ClearMarkers();
         Singleton<GameManager>.Instance.ClearRewards();
-        GameManager.FadeTransition(Application.loadedLevelName);
+        GameManager.FadeTransition(Application.loadedLevelName, 2f);
     }
 
     public void PrintCurrentState() {

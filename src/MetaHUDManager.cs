@@ -148,7 +148,7 @@ public class MetaHUDManager :  MonoBehaviour
 					Singleton<GameManager>.Instance.QuestsProgress.Clear();
 					Strata.completedStrata.Clear();
 					Singleton<GameManager>.Instance.UnmarkAsInitialized();
-					StaticCoroutine.DoCoroutine(StrataEntry.Warp("MetaLevel1"));
+					StaticCoroutine.DoCoroutine(StrataPortal.Warp("MetaLevel1"));
 
 				}
 				else

@@ -202,7 +202,7 @@ public class StringsFactory : MonoBehaviour
     /// Replaces {0}, {1} and so on with modifiers by index, e.g. "Got {0} coins" with ["5"] gives
     /// "Got 5 coins".
     /// </summary>
-    public string GetString(string key, string[] modifiers)
+    public string GetString(string key, params string[] modifiers)
     {
         if (strings.ContainsKey(key))
         {

@@ -1,0 +1,4 @@
+public enum DetectionState {
+	NORMAL,
+	ALERT
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// NORMAL saves; TEST turns saving off and hands out test items.
+/// </summary>
+public enum GameState {
+	NORMAL,
+	TEST
+}

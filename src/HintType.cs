@@ -1,0 +1,5 @@
+public enum HintType {
+	HINT_PORTAL,
+	HINT_MONSTER,
+	HINT_TREASURE
+}

@@ -1,0 +1,8 @@
+public enum LightSize {
+	SMALL,
+	SMALLMED,
+	MEDIUM,
+	MEDLARGE,
+	LARGE,
+	SPECIAL
+}

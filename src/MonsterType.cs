@@ -1,0 +1,9 @@
+public enum MonsterType {
+	MOLEGRA,
+	MUDMONSTER,
+	SCORPION,
+	JELLYFISH,
+	GOBLIN,
+	FISHMAN,
+	MUMMY
+}

@@ -1,0 +1,6 @@
+public enum PathDrawMode {
+	NONE,
+	DISTANT_TAP,
+	SWIPE_NEW,
+	SWIPE_APPEND
+}

@@ -1,0 +1,5 @@
+public enum QuestType {
+	FIND_QUEST,
+	KILL_QUEST,
+	TRAVEL_QUEST
+}

@@ -1,0 +1,7 @@
+public enum TileEffectType {
+	CHAIN_DAMAGE,
+	FALL,
+	SHOCKWAVE,
+	SPAWN,
+	WEAK
+}

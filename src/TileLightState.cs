@@ -1,0 +1,5 @@
+public enum TileLightState {
+	NONE,
+	LOW,
+	HIGH
+}

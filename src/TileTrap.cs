@@ -1,0 +1,7 @@
+public enum TileTrap {
+	NONE,
+	BOMB,
+	SPIKE,
+	TIME_BOMB,
+	CAVE_IN
+}
