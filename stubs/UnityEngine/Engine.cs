@@ -153,12 +153,14 @@ namespace UnityEngine
 
 		private static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.awake && mb.enabled && mb.gameObject.activeInHierarchy; }
 
-		// Awake once, when the object is first active; then OnEnable.
+		// Awake once, when the object is first active; then OnEnable. Start and the updates follow
+		// the order of waking.
 		internal static void Wake(MonoBehaviour mb)
 		{
 			if(!mb.awake)
 			{
 				mb.awake = true;
+				behaviours.Add(mb);
 				Send(mb, "Awake");
 			}
 			if(!mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy)
@@ -275,7 +277,7 @@ namespace UnityEngine
 
 		// Deep copy of a hierarchy: serialized fields are copied and references inside the copy
 		// point at the copy. The copy wakes once it is whole.
-		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
+		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation, Transform parent)
 		{
 			if(original == null)
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -283,7 +285,7 @@ namespace UnityEngine
 			if(source == null)
 				return original.CloneObject();
 			Dictionary<object, object> map = new Dictionary<object, object>();
-			GameObject copy = CloneHierarchy(source, null, map);
+			GameObject copy = CloneHierarchy(source, parent, map);
 			copy.name = source.name + "(Clone)";
 			foreach(KeyValuePair<object, object> pair in map.ToList())
 				if(pair.Key is Component from && !(from is Transform))

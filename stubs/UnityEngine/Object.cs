@@ -57,9 +57,11 @@ namespace UnityEngine
 				go.transform.root.gameObject.keepOnLoad = true;
 		}
 
-		public static Object Instantiate(Object original) { return Engine.Instantiate(original, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Instantiate(original, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null, null); }
+		public static Object Instantiate(Object original) { return Engine.Instantiate(original, null, null, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Instantiate(original, position, rotation, null); }
+		// Under an inactive parent the copy stays asleep until the parent is switched on.
+		public static Object Instantiate(Object original, Transform parent) { return Engine.Instantiate(original, null, null, parent); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null, null, null); }
 
 		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 
@@ -134,8 +136,6 @@ namespace UnityEngine
 		{
 			c.go = this;
 			components.Add(c);
-			if(c is MonoBehaviour mb && !isAsset)
-				Engine.behaviours.Add(mb);
 		}
 
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c)); }

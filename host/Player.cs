@@ -1,0 +1,114 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Runs the engine at a fixed step and turns a player's commands into input: taps and swipes on
+/// tiles, presses on HUD buttons, keys and waits.
+/// </summary>
+public class Player
+{
+	public const float STEP = 1f / 30f;
+
+	public void Start(string scene)
+	{
+		Engine.Reset();
+		Scenes.Register();
+		Engine.LoadScene(scene);
+		Wait(1f);
+	}
+
+	public void Frames(int count)
+	{
+		for(int i = 0; i < count && !Engine.HasQuit; i++)
+			Engine.Step(STEP);
+	}
+
+	public void Wait(float seconds) { Frames((int)Math.Ceiling(seconds / STEP)); }
+
+	/// <summary>Runs one command and returns the line a player would see after it.</summary>
+	public string Run(string line)
+	{
+		string[] parts = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		string args = string.Join(" ", parts.Skip(1));
+		int[] numbers = parts.Skip(1).Select(p => int.TryParse(p, out int n) ? n : -1).ToArray();
+		string error = null;
+		switch(parts[0])
+		{
+			case "tap":
+				error = numbers.Length == 2 ? Swipe(numbers) : "usage: tap ROW COL";
+				break;
+			case "swipe":
+				error = numbers.Length >= 2 && numbers.Length % 2 == 0 ? Swipe(numbers) : "usage: swipe ROW COL ROW COL ...";
+				break;
+			case "press":
+				error = Press(args);
+				break;
+			case "key":
+				Input.SimulateKey(args);
+				Frames(1);
+				break;
+			case "wait":
+				float seconds;
+				if(float.TryParse(args, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+					Wait(seconds);
+				else
+					error = "usage: wait SECONDS";
+				break;
+			case "quit":
+				Application.Quit();
+				return "quit";
+			default:
+				error = "unknown command: " + parts[0];
+				break;
+		}
+		return error ?? Status();
+	}
+
+	// A touch goes down on the first tile, moves over the others and comes up on the last.
+	private string Swipe(int[] cells)
+	{
+		Strata strata = GameManager.Instance.CurrentStrata;
+		if(strata == null || Camera.main == null)
+			return "no stage to touch";
+		for(int i = 0; i < cells.Length; i += 2)
+			if(cells[i] < 0 || cells[i + 1] < 0 || cells[i] >= strata.RowNum || cells[i + 1] >= strata.ColNum)
+				return "no tile at " + cells[i] + " " + cells[i + 1];
+		Vector3 screen = Vector3.zero;
+		for(int i = 0; i < cells.Length; i += 2)
+		{
+			screen = Camera.main.WorldToScreenPoint(strata.GetTile(cells[i], cells[i + 1]).GetWorldPos());
+			Input.SimulateMouse(screen, true);
+			Frames(1);
+		}
+		Input.SimulateMouse(screen, false);
+		Frames(1);
+		return null;
+	}
+
+	// A HUD or panel button by its object name; copies made by Instantiate carry "(Clone)".
+	private string Press(string name)
+	{
+		GameObject button = UnityEngine.Object.FindObjectsOfType<GameObject>().FirstOrDefault(go => go.name == name || go.name == name + "(Clone)");
+		if(button == null || !UICamera.SimulatePress(button, true))
+			return "no button " + name;
+		Frames(1);
+		UICamera.SimulatePress(button, false);
+		Frames(1);
+		return null;
+	}
+
+	public string Status()
+	{
+		Digger digger = Engine.HasQuit ? null : GameManager.Instance.CurrentDigger;
+		string text = "scene " + Application.loadedLevelName;
+		if(digger == null || digger.CurrentTile == null)
+			return text;
+		InventoryHandler inv = digger.Inventory;
+		string items = string.Join(", ", inv.GetItemList().Where(kv => kv.Key != "Coins").Select(kv => kv.Key + " " + kv.Value));
+		return text + string.Format(" | digger {0} {1} {2} | life {3}/{4} | energy {5}/{6} | coins {7} | items {8}",
+			digger.CurrentTile.Row, digger.CurrentTile.Col, digger.CurrentState == null ? "-" : digger.CurrentState.GetType().Name,
+			digger.Hp, digger.MaxHp, digger.Durability, digger.MaxDurability, inv.GetItemNum("Coins"), items == "" ? "none" : items);
+	}
+}
