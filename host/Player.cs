@@ -106,7 +106,7 @@ public class Player
 		if(digger == null || digger.CurrentTile == null)
 			return text;
 		InventoryHandler inv = digger.Inventory;
-		string items = string.Join(", ", inv.GetItemList().Where(kv => kv.Key != "Coins").Select(kv => kv.Key + " " + kv.Value));
+		string items = string.Join(", ", inv.GetItemList().Concat(digger.Traps.GetItemList()).Where(kv => kv.Key != "Coins").Select(kv => kv.Key + " " + kv.Value));
 		return text + string.Format(" | digger {0} {1} {2} | life {3}/{4} | energy {5}/{6} | coins {7} | items {8}",
 			digger.CurrentTile.Row, digger.CurrentTile.Col, digger.CurrentState == null ? "-" : digger.CurrentState.GetType().Name,
 			digger.Hp, digger.MaxHp, digger.Durability, digger.MaxDurability, inv.GetItemNum("Coins"), items == "" ? "none" : items);

@@ -86,7 +86,7 @@ public class MoveState : CharacterState
 	{
 		if (targetTile.TilePower == 0) { //Movable tile
 			if (digger.MoveDirection == TileDirection.TILE_NONE ||
-				digger.CurrentTile.CheckAdjacency(targetTile) == TileDirection.TILE_NONE) { //Reached end of path
+				(digger.CurrentTile != targetTile && digger.CurrentTile.CheckAdjacency(targetTile) == TileDirection.TILE_NONE)) { //Reached end of path
 				if (digger.GetPathCount() == 0)	{ //If finished Path, IdleState. Else switch to JumpState to jump to next path
 					digger.GoalTile = null; //Cancel goal since another command was entered
 					digger.EnterState(new IdleState());
@@ -94,7 +94,7 @@ public class MoveState : CharacterState
 					digger.EnterState(new JumpState());
 				
 				return;
-			} else if (digger.CurrentTile.CheckAdjacency(targetTile) == TileDirection.TILE_NONE && digger.GetPathCount() > 0) { //Not a monster falling
+			} else if (digger.CurrentTile != targetTile && digger.CurrentTile.CheckAdjacency(targetTile) == TileDirection.TILE_NONE && digger.GetPathCount() > 0) { //Not a monster falling
 				digger.EnterState(new IdleState());
 				return;
 			} else

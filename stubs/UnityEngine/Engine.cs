@@ -46,9 +46,15 @@ namespace UnityEngine
 		/// <summary>Set once Application.Quit has run.</summary>
 		public static bool HasQuit { get; internal set; }
 
+		/// <summary>The assembly of the game's scripts (Unity's Assembly-CSharp).</summary>
+		internal const string SCRIPTS_ASSEMBLY = "Game";
+
+		private static List<KeyValuePair<FieldInfo, object>> statics;
+
 		/// <summary>Clears every object, scene, clock and input, for a fresh start.</summary>
 		public static void Reset()
 		{
+			ResetStatics();
 			foreach(GameObject go in sceneObjects.ToList())
 				if(go.transform.parent == null)
 					DestroyNow(go);
@@ -72,6 +78,46 @@ namespace UnityEngine
 			RenderSettings.ambientLight = Color.black;
 		}
 
+		// A fresh start has the static fields of the scripts and of the stand-ins as a newly started
+		// player has them, so they are read once at the first start and put back at each one.
+		private static void ResetStatics()
+		{
+			if(statics == null)
+			{
+				Assembly.Load(SCRIPTS_ASSEMBLY);
+				string engine = typeof(Object).Assembly.GetName().Name;
+				statics = AppDomain.CurrentDomain.GetAssemblies()
+					.Where(a => a == typeof(Object).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == engine))
+					.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters && PlainInitializer(t))
+					.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					.Where(f => !f.IsInitOnly && !f.IsLiteral)
+					.Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
+			}
+			foreach(KeyValuePair<FieldInfo, object> field in statics)
+				field.Key.SetValue(null, field.Value);
+		}
+
+		// Reading a static field runs the type's initializer, so a type whose initializer calls other
+		// code (a singleton, say) is left alone, to run it when the game first uses the type.
+		private static bool PlainInitializer(Type type)
+		{
+			ConstructorInfo init = type.TypeInitializer;
+			byte[] il = init == null ? new byte[0] : init.GetMethodBody().GetILAsByteArray();
+			for(int i = 0; i + 4 < il.Length; i++)
+			{
+				// call, callvirt and newobj; value-type constructors such as new Color(...) are plain.
+				if(il[i] != 0x28 && il[i] != 0x6F && il[i] != 0x73)
+					continue;
+				try
+				{
+					if(!type.Module.ResolveMethod(BitConverter.ToInt32(il, i + 1)).DeclaringType.IsValueType)
+						return false;
+				}
+				catch(ArgumentException) {}
+			}
+			return true;
+		}
+
 		/// <summary>Registers a scene by name; the builder makes its objects. The order is the build index.</summary>
 		public static void RegisterScene(string name, Action builder)
 		{
@@ -84,7 +130,10 @@ namespace UnityEngine
 		internal static void RequestLoad(int index) { pendingScene = sceneOrder[index]; }
 
 		/// <summary>Loads a registered scene at once, as the player does at start-up.</summary>
-		public static void LoadScene(string name)
+		public static void LoadScene(string name) { Load(name, false); }
+
+		// OnLevelWasLoaded goes out for a level loaded by the game, not for the first scene.
+		private static void Load(string name, bool sendLoaded)
 		{
 			if(!scenes.ContainsKey(name))
 				throw new ArgumentException("Scene '" + name + "' is not registered");
@@ -95,9 +144,13 @@ namespace UnityEngine
 			loadedLevel = sceneOrder.IndexOf(name);
 			Debug.Log("Scene: " + name);
 			Guard(scenes[name]);
-			foreach(MonoBehaviour mb in behaviours.ToList())
-				if(Live(mb))
-					Send(mb, "OnLevelWasLoaded", loadedLevel);
+			if(sendLoaded)
+				foreach(MonoBehaviour mb in behaviours.ToList())
+					if(Live(mb))
+						Send(mb, "OnLevelWasLoaded", loadedLevel);
+			// A load asked for while this one wakes goes ahead at once, before anything starts.
+			if(pendingScene != null)
+				Load(pendingScene, true);
 		}
 
 		/// <summary>Runs one frame of dt seconds of real time.</summary>
@@ -148,7 +201,7 @@ namespace UnityEngine
 					DestroyNow(entry.Key);
 				}
 			if(pendingScene != null)
-				LoadScene(pendingScene);
+				Load(pendingScene, true);
 		}
 
 		private static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.awake && mb.enabled && mb.gameObject.activeInHierarchy; }

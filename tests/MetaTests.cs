@@ -1,0 +1,35 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The jobs of the hub level, played through the host's MetaLevel1 scene.</summary>
+public class MetaTests
+{
+	[Fact]
+	public void HubBootsWithItsHudAndTheStructuresShowTheirButtonsToTheDigger()
+	{
+		TestGame t = new TestGame(Scenes.META);
+
+		Assert.Empty(Engine.Errors);
+		Assert.NotNull(t.Game.MetaHud);
+		Assert.Null(t.Game.StrataHud);
+
+		t.Run("tap 0 5", "wait 4", "tap 0 10", "wait 4", "press EnvironmentButton");
+
+		ConfirmationBox box = Object.FindObjectOfType<ConfirmationBox>();
+		Assert.NotNull(box);
+		Assert.Equal("Rate", box.button1.GetComponentInChildren<UILabel>().text);
+	}
+
+	[Fact]
+	public void ExitPortalPanelTakesTheDiggerToTheStage()
+	{
+		TestGame t = new TestGame(Scenes.META);
+
+		t.Run("tap 0 8", "wait 6", "tap 0 16", "wait 6", "tap 0 22", "wait 5", "press Portal", "press Confirm", "wait 5");
+
+		Assert.Equal(Scenes.STAGE, Application.loadedLevelName);
+		Assert.NotNull(t.Game.StrataHud);
+		Assert.Same(t.Tile(0, 0), t.Digger.CurrentTile);
+	}
+}

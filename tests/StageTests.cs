@@ -1,0 +1,121 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The jobs of a stage, played through the host's stage scene.</summary>
+public class StageTests
+{
+	[Fact]
+	public void StageBootsWithTheDiggerOnTheStartTileAndTheFactoriesAnswer()
+	{
+		TestGame t = new TestGame();
+
+		Assert.Empty(Engine.Errors);
+		Assert.Same(t.Tile(0, 0), t.Digger.CurrentTile);
+		Assert.IsType<IdleState>(t.Digger.CurrentState);
+		Assert.NotNull(t.Game.StrataHud);
+		// Every stage hands out one level-0 time bomb.
+		Assert.Equal(1, t.Digger.Traps.GetItemNum("Dynamite"));
+		ItemData drill = new ItemData();
+		Assert.True(t.Game.InvFactory.GetItemData(ref drill, "Drill"));
+		Assert.Equal(50, drill.recipe["Coins"]);
+		Assert.Equal(2, drill.recipe["Star Ore"]);
+		Assert.Equal("ModLevel1", t.Game.Stages.UnlockedList["Strata 1"].sceneName);
+		Assert.Equal("Find 2 Star Ore", t.Game.StrFactory.GetString("MSG_FIND_QUEST", "2", "Star Ore"));
+	}
+
+	[Fact]
+	public void SwipeWalksTheDiggerAlongTheOpenRow()
+	{
+		TestGame t = new TestGame();
+
+		t.Run("swipe 0 1 0 2 0 3", "wait 3");
+
+		Assert.Same(t.Tile(0, 3), t.Digger.CurrentTile);
+		Assert.True(t.Tile(0, 3).IsOccupied());
+		Assert.False(t.Tile(0, 0).IsOccupied());
+	}
+
+	[Fact]
+	public void TapOnTheSolidTileBelowDigsItOpenAndTheDiggerDropsIn()
+	{
+		TestGame t = new TestGame();
+		int energy = t.Digger.Durability;
+
+		t.Run("tap 1 0", "wait 3");
+
+		// Dirt has power 2 and the digger digs 1 a hit, one energy each.
+		Assert.Equal(0, t.Tile(1, 0).TilePower);
+		Assert.Equal(energy - 2, t.Digger.Durability);
+		Assert.Same(t.Tile(1, 0), t.Digger.CurrentTile);
+	}
+
+	[Fact]
+	public void DiggingOpenATreasureTileAddsItsItem()
+	{
+		TestGame t = new TestGame();
+
+		t.Run("tap 0 3", "wait 2", "tap 1 3", "wait 3");
+
+		Assert.Equal(1, t.Digger.Inventory.GetItemNum("Star Ore"));
+		// A finite treasure is remembered for this visit, so it does not come back.
+		Assert.Contains(t.Game.CurrentStrata.atLocal, d => d.itemName == "Star Ore" && d.row == 1 && d.col == 3);
+	}
+
+	[Fact]
+	public void TrapButtonPlacesATimeBombThatBlowsUpTheTilesAround()
+	{
+		TestGame t = new TestGame();
+
+		t.Run("press Item0", "wait 1.5");
+		Assert.IsType<TimeBombCommand>(t.Tile(0, 0).Trap);
+		Assert.Equal(0, t.Digger.Traps.GetItemNum("Dynamite"));
+		Assert.IsType<IdleState>(t.Digger.CurrentState);
+
+		int energy = t.Digger.Durability;
+		t.Run("tap 0 3", "wait 5");
+
+		Assert.Equal(0, t.Tile(1, 0).TilePower);
+		Assert.Equal(0, t.Tile(1, 1).TilePower);
+		Assert.Equal(2, t.Tile(2, 2).TilePower);
+		// The digger was out of reach.
+		Assert.Equal(energy, t.Digger.Durability);
+	}
+
+	[Fact]
+	public void PortalFadesThroughTheFlusherToTheHubAndAQuitSaveIsContinued()
+	{
+		TestGame t = new TestGame();
+		GameManager manager = t.Game;
+
+		t.Run("tap 0 7", "wait 4", "press EnvironmentButton", "wait 6");
+
+		Assert.Equal(Scenes.META, Application.loadedLevelName);
+		Assert.Same(manager, GameManager.Instance);
+		Assert.NotNull(t.Game.MetaHud);
+		Assert.Same(t.Tile(0, 0), t.Digger.CurrentTile);
+
+		t.Run("tap 0 5", "wait 3", "quit");
+		TestGame again = new TestGame(Scenes.STAGE, t.DataPath);
+
+		Assert.Equal(Scenes.META, Application.loadedLevelName);
+		Assert.Same(again.Tile(0, 5), again.Digger.CurrentTile);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void PauseButtonFreezesTheGameBehindThePauseMenuUntilResume()
+	{
+		TestGame t = new TestGame();
+
+		t.Run("press Pause");
+		Assert.True(t.Game.Paused);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.NotNull(Object.FindObjectOfType<PausePanel>());
+
+		t.Run("press Resume");
+		Assert.False(t.Game.Paused);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Null(Object.FindObjectOfType<PausePanel>());
+	}
+}
