@@ -73,13 +73,74 @@ public class StageTests
 		Assert.IsType<IdleState>(t.Digger.CurrentState);
 
 		int energy = t.Digger.Durability;
-		t.Run("tap 0 3", "wait 5");
+		Vector3 rest4 = t.Tile(0, 4).transform.position;
+		Vector3 rest5 = t.Tile(0, 5).transform.position;
+		t.Run("tap 0 3");
+		while(t.Tile(1, 0).TilePower > 0)
+			t.Player.Frames(1);
+		t.Player.Frames(1);
 
+		// The blast shakes the tiles around, less at each open tile, and fades out at the fifth.
+		Assert.NotEqual(rest4, t.Tile(0, 4).transform.position);
+		Assert.Equal(rest5, t.Tile(0, 5).transform.position);
+		t.Run("wait 3");
+		Assert.Equal(rest4, t.Tile(0, 4).transform.position);
 		Assert.Equal(0, t.Tile(1, 0).TilePower);
 		Assert.Equal(0, t.Tile(1, 1).TilePower);
 		Assert.Equal(2, t.Tile(2, 2).TilePower);
 		// The digger was out of reach.
 		Assert.Equal(energy, t.Digger.Durability);
+	}
+
+	[Fact]
+	public void LandMineGoesOffWhenADiggerComesOntoItsTile()
+	{
+		TestGame t = new TestGame();
+		t.Digger.Traps.EquipByLevel(EquipmentSlot.BOMB, 0, 1);
+		t.Run("press Item1", "wait 1.5", "tap 0 2", "wait 2");
+		Assert.IsType<BombCommand>(t.Tile(0, 0).Trap);
+		int energy = t.Digger.Durability;
+
+		t.Run("tap 0 0", "wait 2");
+
+		Assert.Null(t.Tile(0, 0).Trap);
+		// Range 1 reaches the tiles below and beside, and the digger on the mine.
+		Assert.Equal(0, t.Tile(1, 0).TilePower);
+		Assert.Equal(0, t.Tile(1, 1).TilePower);
+		Assert.Equal(2, t.Tile(2, 0).TilePower);
+		Assert.Equal(energy - 40, t.Digger.Durability);
+	}
+
+	[Fact]
+	public void CaveInFillsTheOpenTileTheDiggerFacesWithRock()
+	{
+		TestGame t = new TestGame();
+		t.Digger.Traps.EquipByLevel(EquipmentSlot.CAVE_IN, 0, 1);
+
+		t.Run("press Item1", "wait 1.5");
+
+		StrataTile rock = t.Tile(0, 1);
+		Assert.Equal(4, rock.TilePower);
+		Assert.Equal("Tile_0_1", rock.name);
+		Assert.Same(rock, t.Tile(0, 0).GetAdjacentTile(TileDirection.TILE_EAST));
+		Assert.Same(rock, t.Tile(1, 1).GetAdjacentTile(TileDirection.TILE_NORTH));
+		Assert.Equal(0, t.Digger.Traps.GetItemNum("Rock Drop"));
+	}
+
+	[Fact]
+	public void LanternLightsTheTilesAroundTheDiggerDimmerFurtherOffAndFollowsIt()
+	{
+		TestGame t = new TestGame();
+
+		float near = t.Tile(1, 0).SpriteRef.color.r;
+		float far = t.Tile(1, 3).SpriteRef.color.r;
+		Assert.True(near > far && far > 0f, near + " " + far);
+		Assert.Equal(0f, t.Tile(1, 6).SpriteRef.color.r);
+
+		t.Run("tap 0 6", "wait 4");
+
+		Assert.True(t.Tile(1, 6).SpriteRef.color.r > 0f);
+		Assert.Equal(0f, t.Tile(1, 0).SpriteRef.color.r);
 	}
 
 	[Fact]
