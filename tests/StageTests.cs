@@ -165,6 +165,41 @@ public class StageTests
 	}
 
 	[Fact]
+	public void DeathRestartsTheStageFromItsEntryWithTheRestartPrompt()
+	{
+		TestGame t = new TestGame();
+		t.Run("tap 0 3", "wait 2");
+
+		t.Digger.ApplyDamage(t.Digger.Durability);
+		Assert.IsType<DeathState>(t.Digger.CurrentState);
+		t.Run("wait 5");
+
+		Assert.Equal(Scenes.STAGE, Application.loadedLevelName);
+		Assert.Same(t.Tile(0, 0), t.Digger.CurrentTile);
+		Assert.Equal(t.Digger.MaxDurability, t.Digger.Durability);
+		Assert.NotNull(Object.FindObjectOfType<ModalPrompt>());
+		Assert.False(StrataHUDManager.SHOW_RESTART_MESSAGE);
+	}
+
+	[Fact]
+	public void LeavingTheAppSavesPausesAndSchedulesTheFourReminders()
+	{
+		TestGame t = new TestGame();
+		t.Run("tap 0 2", "wait 2");
+		System.IO.StringWriter console = new System.IO.StringWriter();
+		System.Console.SetOut(console);
+
+		Engine.SetFocus(false);
+
+		System.Console.SetOut(new System.IO.StreamWriter(System.Console.OpenStandardOutput()) { AutoFlush = true });
+		Assert.True(t.Game.Paused);
+		Assert.NotNull(Object.FindObjectOfType<PausePanel>());
+		Assert.Contains("<Column>2</Column>", System.IO.File.ReadAllText(System.IO.Path.Combine(t.DataPath, "player.xml")));
+		string[] days = console.ToString().Split('\n').Where(l => l.StartsWith("Notification in")).Select(l => l.Split(' ')[2]).ToArray();
+		Assert.Equal(new[] { "86400", "259200", "604800", "2419200" }, days);
+	}
+
+	[Fact]
 	public void PauseButtonFreezesTheGameBehindThePauseMenuUntilResume()
 	{
 		TestGame t = new TestGame();

@@ -153,6 +153,13 @@ namespace UnityEngine
 				Load(pendingScene, true);
 		}
 
+		/// <summary>The player leaving the game (false) or coming back to it (true), as a phone's home key does.</summary>
+		public static void SetFocus(bool focus)
+		{
+			SendToAll("OnApplicationPause", !focus);
+			SendToAll("OnApplicationFocus", focus);
+		}
+
 		/// <summary>Runs one frame of dt seconds of real time.</summary>
 		public static void Step(float dt)
 		{
