@@ -11,6 +11,7 @@ using Object = UnityEngine.Object;
 public static class Scenes
 {
 	public const string STAGE = "ModLevel1";
+	public const string QUEST_STAGE = "ModLevel2";
 	public const string META = "MetaLevel1";
 	public const string FLUSHER = "SceneFlusher";
 
@@ -26,6 +27,18 @@ public static class Scenes
 		"========",
 	};
 
+	// The quest stage has its treasure on the top row, in the way to the portal.
+	public static readonly string[] QuestLayout = {
+		".....T.P",
+		"########",
+		"########",
+		"########",
+		"#%M..%##",
+		"#%%%%%##",
+		"########",
+		"========",
+	};
+
 	public static readonly string[] MetaLayout = {
 		"........................",
 		"========================",
@@ -34,6 +47,7 @@ public static class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene(STAGE, BuildStage);
+		Engine.RegisterScene(QUEST_STAGE, BuildQuestStage);
 		Engine.RegisterScene(META, BuildMeta);
 		Engine.RegisterScene(FLUSHER, () => new GameObject("SceneFlusher").AddComponent<SceneFlusher>());
 	}
@@ -45,6 +59,24 @@ public static class Scenes
 	private static void BuildStage()
 	{
 		GameObject root = BuildStrata(StageLayout, false, 3f, "Cave");
+		root.SetActive(true);
+	}
+
+	// A stage with one quest: find a Star Ore, for 20 coins.
+	private static void BuildQuestStage()
+	{
+		GameObject root = BuildStrata(QuestLayout, false, 3f, "Cave");
+		// Under the Strata, the quest wakes after it, as its Awake needs.
+		GameObject quest = new GameObject("Quest");
+		quest.transform.parent = root.transform;
+		FindQuest find = quest.AddComponent<FindQuest>();
+		find.itemNum = 1;
+		find.itemName = "Star Ore";
+		find.iconSprite = "Star Ore";
+		TileTreasure reward = quest.AddComponent<TileTreasure>();
+		Set(reward, "commandName", "Add Inventory");
+		Set(reward, "paramList", new[] { "Coins", "20" });
+		Set(root.GetComponent<Strata>(), "quests", new GameQuest[] { find });
 		root.SetActive(true);
 	}
 
