@@ -22,6 +22,24 @@ public class MetaTests
 	}
 
 	[Fact]
+	public void ConvertPanelTradesAStarOreForAFossil()
+	{
+		TestGame t = new TestGame(Scenes.META);
+		t.Digger.Inventory.AddItem("Star Ore", 2, false, null);
+		t.Digger.Inventory.AddItem("Fossil", 1, false, null);
+		t.Run("tap 0 5", "wait 4", "tap 0 10", "wait 4");
+		GameObject convert = Object.FindObjectsOfType<UILabel>().First(l => l.text == "Convert").transform.parent.gameObject;
+
+		Assert.True(UICamera.SimulatePress(convert, true));
+		UICamera.SimulatePress(convert, false);
+		t.Run("press Convert0");
+
+		Assert.Equal(1, t.Digger.Inventory.GetItemNum("Star Ore"));
+		Assert.Equal(2, t.Digger.Inventory.GetItemNum("Fossil"));
+		Assert.Equal(": 1", Object.FindObjectOfType<ConvertPanel>().countLabel.text);
+	}
+
+	[Fact]
 	public void ExitPortalPanelTakesTheDiggerToTheStage()
 	{
 		TestGame t = new TestGame(Scenes.META);
