@@ -227,11 +227,12 @@ namespace UnityEngine
 				Send(mb, "OnEnable");
 		}
 
+		// The root's own flag has just changed; below it, only objects switched on themselves change.
 		internal static void ActivationChanged(GameObject root, bool nowActive)
 		{
 			if(root.isAsset)
 				return;
-			foreach(GameObject go in root.Descendants(false).ToList())
+			foreach(GameObject go in root.Descendants(true).Where(g => g == root || g.ActiveBelow(root)).ToList())
 				foreach(MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToList())
 				{
 					if(nowActive)

@@ -166,6 +166,15 @@ namespace UnityEngine
 			return default(T);
 		}
 
+		// Switched on itself and all the way up to the given ancestor, that one excluded.
+		internal bool ActiveBelow(GameObject ancestor)
+		{
+			for(Transform t = tform; t != null && t.gameObject != ancestor; t = t.parent)
+				if(!t.gameObject.active)
+					return false;
+			return true;
+		}
+
 		// Depth first, this object first; inactive objects and their children are skipped unless asked.
 		internal IEnumerable<GameObject> Descendants(bool includeInactive)
 		{
