@@ -200,6 +200,22 @@ public class StageTests
 	}
 
 	[Fact]
+	public void NoticesShowOneAtATimeInTheOrderTheyCame()
+	{
+		TestGame t = new TestGame();
+		UILabel label = t.Game.StrataHud.notifHandler.GetComponentInChildren<UILabel>();
+
+		t.Game.PushNotifMessage("First");
+		t.Game.PushNotifMessage("Second");
+		t.Run("wait 0.5");
+		Assert.Equal("First", label.text);
+		t.Run("wait 1.5");
+		Assert.Equal("First", label.text);
+		t.Run("wait 1");
+		Assert.Equal("Second", label.text);
+	}
+
+	[Fact]
 	public void PauseButtonFreezesTheGameBehindThePauseMenuUntilResume()
 	{
 		TestGame t = new TestGame();

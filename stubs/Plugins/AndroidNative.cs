@@ -46,10 +46,25 @@ namespace UnionAssets.FLE
 
 public class SA_Singleton<T> : UnionAssets.FLE.EventDispatcher where T : SA_Singleton<T>, new()
 {
-	private static T single;
+	public static T instance
+	{
+		get
+		{
+			// Kept outside the generic type, so a fresh engine starts with fresh plugin objects.
+			if(Instances.all == null)
+				Instances.all = new Dictionary<System.Type, object>();
+			if(!Instances.all.ContainsKey(typeof(T)))
+				Instances.all[typeof(T)] = new T();
+			return (T)Instances.all[typeof(T)];
+		}
+	}
 
-	public static T instance { get { return single ?? (single = new T()); } }
 	public static bool IsDestroyed { get { return false; } }
+}
+
+internal static class Instances
+{
+	internal static Dictionary<System.Type, object> all;
 }
 
 public enum GPConnectionState { STATE_UNCONFIGURED, STATE_DISCONNECTED, STATE_CONNECTING, STATE_CONNECTED }
