@@ -49,49 +49,44 @@ namespace UnityEngine
 		/// <summary>The assembly of the game's scripts (Unity's Assembly-CSharp).</summary>
 		internal const string SCRIPTS_ASSEMBLY = "Game";
 
-		private static List<KeyValuePair<FieldInfo, object>> statics;
+		private static readonly List<KeyValuePair<FieldInfo, object>> statics = new List<KeyValuePair<FieldInfo, object>>();
 
 		/// <summary>Clears every object, scene, clock and input, for a fresh start.</summary>
 		public static void Reset()
 		{
-			ResetStatics();
-			foreach(GameObject go in sceneObjects.ToList())
-				if(go.transform.parent == null)
-					DestroyNow(go);
+			// Whatever still holds an old object finds it destroyed.
+			foreach(GameObject go in sceneObjects)
+			{
+				go.destroyed = true;
+				foreach(Component c in go.components)
+					c.destroyed = true;
+			}
 			sceneObjects.Clear();
 			behaviours.Clear();
 			pendingDestroy.Clear();
 			scenes.Clear();
 			sceneOrder.Clear();
 			touching.Clear();
-			pendingScene = null;
-			frameCount = 0;
-			loadedLevelName = "";
-			loadedLevel = 0;
 			Errors.Clear();
-			HasQuit = false;
-			Time.Reset();
-			Input.Reset();
-			PlayerPrefs.Reset();
-			Resources.Reset();
 			Application.openedUrls.Clear();
-			RenderSettings.ambientLight = Color.black;
+			Resources.Reset();
+			ResetStatics();
 		}
 
 		// A fresh start has the static fields of the scripts and of the stand-ins as a newly started
 		// player has them, so they are read once at the first start and put back at each one.
 		private static void ResetStatics()
 		{
-			if(statics == null)
+			if(statics.Count == 0)
 			{
 				Assembly.Load(SCRIPTS_ASSEMBLY);
 				string engine = typeof(Object).Assembly.GetName().Name;
-				statics = AppDomain.CurrentDomain.GetAssemblies()
+				statics.AddRange(AppDomain.CurrentDomain.GetAssemblies()
 					.Where(a => a == typeof(Object).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == engine))
 					.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters && PlainInitializer(t))
 					.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					.Where(f => !f.IsInitOnly && !f.IsLiteral)
-					.Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
+					.Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))));
 			}
 			foreach(KeyValuePair<FieldInfo, object> field in statics)
 				field.Key.SetValue(null, field.Value);
@@ -105,12 +100,14 @@ namespace UnityEngine
 			byte[] il = init == null ? new byte[0] : init.GetMethodBody().GetILAsByteArray();
 			for(int i = 0; i + 4 < il.Length; i++)
 			{
-				// call, callvirt and newobj; value-type constructors such as new Color(...) are plain.
+				// call, callvirt and newobj; value types such as new Color(...) and the system's own
+				// types such as new List<T>() are plain.
 				if(il[i] != 0x28 && il[i] != 0x6F && il[i] != 0x73)
 					continue;
 				try
 				{
-					if(!type.Module.ResolveMethod(BitConverter.ToInt32(il, i + 1)).DeclaringType.IsValueType)
+					Type declaring = type.Module.ResolveMethod(BitConverter.ToInt32(il, i + 1)).DeclaringType;
+					if(!declaring.IsValueType && !declaring.Assembly.GetName().Name.StartsWith("System"))
 						return false;
 				}
 				catch(ArgumentException) {}

@@ -86,13 +86,7 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeScale { get; set; }
-
-		internal static void Reset()
-		{
-			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
-			timeScale = 1f;
-		}
+		public static float timeScale { get; set; } = 1f;
 
 		// Scaled time stands still while timeScale is 0; real time goes on.
 		internal static void Advance(float dt)
@@ -147,14 +141,6 @@ namespace UnityEngine
 		{
 			down = up = false;
 			keysDown.Clear();
-		}
-
-		internal static void Reset()
-		{
-			EndFrame();
-			held = false;
-			mouse = Vector3.zero;
-			touches = new Touch[0];
 		}
 	}
 
@@ -211,8 +197,6 @@ namespace UnityEngine
 			Values.Remove(key);
 			Write();
 		}
-
-		internal static void Reset() { values = null; }
 	}
 
 	public static class RenderSettings
