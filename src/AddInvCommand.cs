@@ -99,6 +99,9 @@ public class AddInvCommand:TreasureCommand {
                 // Other items are added at once while the deco flies to the top-left and shrinks.
                 AddItem();
             }
+        } else {
+            // A tile with nothing to fly, such as where a monster fell, gives the item at once.
+            AddItem();
         }
     }
     

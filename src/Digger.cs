@@ -1345,7 +1345,7 @@ public class Digger : MonoBehaviour {
 				GAHelper.PushKilledEvent("Monster");
                 AchievementManager.PostKillerProgress("Monster");
                 // Flag checked in the player's own death branch.
-                digger.killed = true;
+                killed = true;
             }
             ApplyDamage(digger.DigPower);
         }
