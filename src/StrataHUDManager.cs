@@ -268,13 +268,13 @@ public class StrataHUDManager : MonoBehaviour {
 				}
 				else
 				{
+					GUI_INPUT_MODE = false;
 					if (digger.IsFreeFall() == true)
 						return;
 
 					Singleton<GameManager>.Instance.CurrentDigger.CurrentState.SetNextState(new TrapState());
 					TrapState.label = label;
 					TrapState.slot = slot;
-					GUI_INPUT_MODE = false;
 	            }
             };
         }

@@ -93,6 +93,25 @@ public class StageTests
 	}
 
 	[Fact]
+	public void TrapButtonLetGoWhileFallingPlacesNothingAndLeavesTheTouchFree()
+	{
+		TestGame t = new TestGame();
+		t.Run("tap 1 0");
+		while(!(t.Digger.CurrentState is FreeFallState))
+			t.Player.Frames(1);
+
+		GameObject button = t.Game.StrataHud.itemButtons[0];
+		UICamera.SimulatePress(button, true);
+		UICamera.SimulatePress(button, false);
+		t.Run("wait 2");
+
+		Assert.Null(t.Digger.CurrentTile.Trap);
+		Assert.False(StrataHUDManager.GUI_INPUT_MODE);
+		t.Run("tap 1 1", "wait 3");
+		Assert.Equal(0, t.Tile(1, 1).TilePower);
+	}
+
+	[Fact]
 	public void LandMineGoesOffWhenADiggerComesOntoItsTile()
 	{
 		TestGame t = new TestGame();
