@@ -21,7 +21,7 @@ namespace UnityEngine
 		// The first enabled camera tagged MainCamera.
 		public static Camera main
 		{
-			get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); }
+			get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera"); }
 		}
 
 		public Vector3 WorldToViewportPoint(Vector3 p)
@@ -66,10 +66,8 @@ namespace UnityEngine
 		public bool loop;
 		public AudioClip clip;
 
-		public bool isPlaying { get; private set; }
-
-		public void Play() { isPlaying = clip != null; }
-		public void Stop() { isPlaying = false; }
+		public void Play() {}
+		public void Stop() {}
 		public void PlayOneShot(AudioClip clip, float volumeScale) {}
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) {}
 	}

@@ -238,7 +238,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 center { get { return centre; } }
-		public Vector3 size { get { return extents * 2f; } }
 		public Vector3 min { get { return centre - extents; } }
 		public Vector3 max { get { return centre + extents; } }
 

@@ -155,17 +155,6 @@ namespace UnityEngine
 			return Descendants(includeInactive).SelectMany(go => go.components).Where(type.IsInstanceOfType).ToArray();
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for(Transform t = tform; t != null; t = t.parent)
-			{
-				T found = t.gameObject.GetComponent<T>();
-				if(found != null)
-					return found;
-			}
-			return default(T);
-		}
-
 		// Switched on itself and all the way up to the given ancestor, that one excluded.
 		internal bool ActiveBelow(GameObject ancestor)
 		{
@@ -212,15 +201,12 @@ namespace UnityEngine
 			set { go.name = value; }
 		}
 
-		public string tag { get { return go.tag; } set { go.tag = value; } }
-
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 	}
 
 	public class Behaviour : Component

@@ -32,10 +32,10 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public TouchPhase phase { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
+		public TouchPhase phase { get; }
+		public Vector2 position { get; }
+		public Vector2 deltaPosition { get; }
+		public float deltaTime { get; }
 	}
 
 	public static class Application
@@ -111,7 +111,7 @@ namespace UnityEngine
 		private static bool up;
 		private static Vector3 mouse;
 		private static readonly HashSet<string> keysDown = new HashSet<string>();
-		private static Touch[] touches = new Touch[0];
+		private static readonly Touch[] touches = new Touch[0];
 
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static int touchCount { get { return touches.Length; } }
@@ -132,9 +132,6 @@ namespace UnityEngine
 
 		/// <summary>Host input: a key pressed on the next frame.</summary>
 		public static void SimulateKey(string name) { keysDown.Add(name.ToLowerInvariant()); }
-
-		/// <summary>Host input: the touches held on the next frames.</summary>
-		public static void SimulateTouches(params Touch[] current) { touches = current; }
 
 		// Presses and releases last one frame.
 		internal static void EndFrame()

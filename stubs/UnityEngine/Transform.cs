@@ -95,7 +95,6 @@ namespace UnityEngine
 
 		public Transform root { get { return parentT == null ? this : parentT.root; } }
 		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		// A name, or a path of names separated by '/', among the children.
 		public Transform Find(string name)
