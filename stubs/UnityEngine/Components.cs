@@ -117,10 +117,7 @@ namespace UnityEngine
 		public Mesh sharedMesh = new Mesh();
 	}
 
-	public class Rigidbody : Component
-	{
-		public bool isKinematic = true;
-	}
+	public class Rigidbody : Component {}
 
 	public class Collider : Component
 	{

@@ -297,6 +297,5 @@ namespace UnityEngine
 			invokes.Add(new Engine.Timer(methodName, Time.time + time, repeatRate));
 		}
 
-		public void CancelInvoke() { invokes.Clear(); }
 	}
 }
