@@ -296,6 +296,5 @@ namespace UnityEngine
 		{
 			invokes.Add(new Engine.Timer(methodName, Time.time + time, repeatRate));
 		}
-
 	}
 }
