@@ -640,7 +640,7 @@ public class Digger : MonoBehaviour {
 			// set the goal tile marker
 			if(movePath.Count > 0) {
 				goalTile =	((PathData)movePath[movePath.Count - 1]).tile;
-			} else {
+			} else if(drawMode != PathDrawMode.DISTANT_TAP || currentState is IdleState) {
 				goalTile = null;
 			}
 			drawMode = PathDrawMode.NONE;
@@ -1233,6 +1233,7 @@ public class Digger : MonoBehaviour {
                 }
             } else {
                 lockPath = true;
+                goalTile = tile;
             }
         }
 	}

@@ -85,6 +85,10 @@ public class MoveState : CharacterState
 	private void MoveTargetPos()
 	{
 		if (targetTile.TilePower == 0) { //Movable tile
+			if (digger.MoveDirection == TileDirection.TILE_NORTH) { //A step up is climbed by jumping
+				digger.EnterState(new JumpState());
+				return;
+			}
 			if (digger.MoveDirection == TileDirection.TILE_NONE ||
 				(digger.CurrentTile != targetTile && digger.CurrentTile.CheckAdjacency(targetTile) == TileDirection.TILE_NONE)) { //Reached end of path
 				if (digger.GetPathCount() == 0)	{ //If finished Path, IdleState. Else switch to JumpState to jump to next path

@@ -107,7 +107,7 @@ public class PatrolPath : PathCreator
 
 		if (adjacentTile != null && adjacentTile.TilePower == 0)
 		{
-			for (; adjacentTile == null && timesJumped != 0; timesJumped--)
+			for (; adjacentTile != null && timesJumped != 0; timesJumped--)
 			{
 				path.Add(new PathData(adjacentTile, TileDirection.TILE_NORTH));
 

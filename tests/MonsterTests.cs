@@ -6,9 +6,9 @@ using Xunit;
 /// <summary>A monster on the digger's row: it patrols, spots the digger and fights it.</summary>
 public class MonsterTests
 {
-	private static Digger SpawnGoblin(TestGame t, int col)
+	private static Digger SpawnGoblin(TestGame t, int col, int row = 0)
 	{
-		StrataTile tile = t.Tile(0, col);
+		StrataTile tile = t.Tile(row, col);
 		tile.SetOccupant((GameObject)Resources.Load("Prefabs/Monsters/Goblin"));
 		tile.SpawnOccupant();
 		return Object.FindObjectsOfType<Monster>().Select(m => m.GetComponent<Digger>()).First(d => d.CurrentTile == tile);
@@ -28,6 +28,19 @@ public class MonsterTests
 		Assert.True(goblin == null || !goblin.gameObject.activeSelf);
 		Assert.False(t.Tile(0, 1).HasEnemy(t.Digger));
 		Assert.Equal(5, t.Digger.Inventory.GetItemNum("Coins"));
+	}
+
+	[Fact]
+	public void MonsterInATrenchClimbsOutToReachTheDigger()
+	{
+		TestGame t = new TestGame();
+		t.Run("swipe 0 1 1 1 1 2 1 3", "wait 8", "tap 0 4", "wait 3", "tap 0 6", "wait 3");
+		Digger goblin = SpawnGoblin(t, 2, 1);
+
+		t.Run("wait 10");
+
+		Assert.Same(t.Tile(0, 5), goblin.CurrentTile);
+		Assert.IsType<AttackState>(goblin.CurrentState);
 	}
 
 	[Fact]

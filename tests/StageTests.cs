@@ -51,6 +51,34 @@ public class StageTests
 	}
 
 	[Fact]
+	public void AStepUpOutOfAShaftIsJumpedAndNeverFallsIntoSolidGround()
+	{
+		TestGame t = new TestGame();
+		t.Run("tap 1 0", "wait 3");
+		int energy = t.Digger.Durability;
+
+		// Straight up has no ground under it, so the digger jumps and lands back in the shaft.
+		t.Run("tap 0 0", "wait 3");
+		Assert.Same(t.Tile(1, 0), t.Digger.CurrentTile);
+
+		t.Run("swipe 0 0 0 1", "wait 3");
+		Assert.Same(t.Tile(0, 1), t.Digger.CurrentTile);
+		Assert.Equal(2, t.Tile(2, 0).TilePower);
+		Assert.Equal(energy, t.Digger.Durability);
+	}
+
+	[Fact]
+	public void ADistantTapWhileWalkingIsReachedAfterTheCurrentStep()
+	{
+		TestGame t = new TestGame();
+
+		t.Run("tap 0 6", "wait 0.5", "tap 2 2", "wait 4");
+
+		Assert.Equal(0, t.Tile(1, 2).TilePower);
+		Assert.Equal(0, t.Tile(2, 2).TilePower);
+	}
+
+	[Fact]
 	public void DiggingOpenATreasureTileAddsItsItem()
 	{
 		TestGame t = new TestGame();
