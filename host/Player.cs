@@ -107,8 +107,8 @@ public class Player
 			return text;
 		InventoryHandler inv = digger.Inventory;
 		string items = string.Join(", ", inv.GetItemList().Concat(digger.Traps.GetItemList()).Where(kv => kv.Key != "Coins").Select(kv => kv.Key + " " + kv.Value));
-		return text + string.Format(" | digger {0} {1} {2} | life {3}/{4} | energy {5}/{6} | coins {7} | items {8}",
+		return text + string.Format(" | digger {0} {1} {2} | life {3}/{4} | energy {5}/{6} | dig power {7} | coins {8} | items {9}",
 			digger.CurrentTile.Row, digger.CurrentTile.Col, digger.CurrentState == null ? "-" : digger.CurrentState.GetType().Name,
-			digger.Hp, digger.MaxHp, digger.Durability, digger.MaxDurability, inv.GetItemNum("Coins"), items == "" ? "none" : items);
+			digger.Hp, digger.MaxHp, digger.Durability, digger.MaxDurability, digger.DigPower, inv.GetItemNum("Coins"), items == "" ? "none" : items);
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -15,7 +16,8 @@ public static class Scenes
 	public const string META = "MetaLevel1";
 	public const string FLUSHER = "SceneFlusher";
 
-	// '.' open, '#' dirt, '%' rock, '=' edge, 'T' treasure, 'P' portal to the hub, 'M' open with a monster.
+	// '.' open, '#' dirt, '%' rock, '=' edge, 'T' treasure, 'P' portal to the hub, 'M' open with a monster,
+	// 'J' open with a monster that drops a power-up; the other letters are the treasures below.
 	public static readonly string[] StageLayout = {
 		".......P",
 		"###T####",
@@ -27,16 +29,28 @@ public static class Scenes
 		"========",
 	};
 
-	// The quest stage has its treasure on the top row, in the way to the portal.
+	// The quest stage has its Star Ore on the top row, in the way to the portal, and the other
+	// treasures under it, around a monster shut in beneath the Star Ore.
 	public static readonly string[] QuestLayout = {
-		".....T.P",
-		"########",
-		"########",
+		"....T..P",
+		"#UBDJEX#",
+		"#RA#####",
 		"########",
 		"#%M..%##",
 		"#%%%%%##",
 		"########",
 		"========",
+	};
+
+	// A treasure tile's command and its parameters.
+	private static readonly Dictionary<char, string[]> treasures = new Dictionary<char, string[]> {
+		{ 'R', new[] { "Add Random Inventory", "Fossil", "0", "Osirium", "50", "100" } },
+		{ 'A', new[] { "Add Inventory", "Amulet", "1" } },
+		{ 'D', new[] { "Modify Digger", "Dig Power", "19", "19", "20", "20" } },
+		{ 'E', new[] { "Modify Digger", "Energy", "5", "5" } },
+		{ 'X', new[] { "Modify Digger", "Max Energy", "10", "10" } },
+		{ 'B', new[] { "Add Trap", "Land Mine", "BOMB", "2" } },
+		{ 'U', new[] { "Unlock Strata", "Strata 3" } },
 	};
 
 	public static readonly string[] MetaLayout = {
@@ -54,6 +68,7 @@ public static class Scenes
 
 	private static readonly Dictionary<char, string> tilePrefabs = new Dictionary<char, string> {
 		{ '.', "Empty" }, { '#', "Dirt" }, { '%', "Rock" }, { '=', "Edge" }, { 'T', "Treasure" }, { 'P', "PortalTileNew" }, { 'M', "Empty" },
+		{ 'J', "Empty" },
 	};
 
 	private static void BuildStage()
@@ -62,22 +77,33 @@ public static class Scenes
 		root.SetActive(true);
 	}
 
-	// A stage with one quest: find a Star Ore, for 20 coins.
+	// A stage with three quests: find a Star Ore, for 20 coins; defeat a monster, for a random
+	// find; dig 2 rows down and 3 columns across, to unlock the next stage.
 	private static void BuildQuestStage()
 	{
 		GameObject root = BuildStrata(QuestLayout, false, 3f, "Cave");
-		// Under the Strata, the quest wakes after it, as its Awake needs.
-		GameObject quest = new GameObject("Quest");
-		quest.transform.parent = root.transform;
-		FindQuest find = quest.AddComponent<FindQuest>();
+		FindQuest find = Quest<FindQuest>(root, "Add Inventory", "Coins", "20");
 		find.itemNum = 1;
 		find.itemName = "Star Ore";
 		find.iconSprite = "Star Ore";
-		TileTreasure reward = quest.AddComponent<TileTreasure>();
-		Set(reward, "commandName", "Add Inventory");
-		Set(reward, "paramList", new[] { "Coins", "20" });
-		Set(root.GetComponent<Strata>(), "quests", new GameQuest[] { find });
+		KillQuest kill = Quest<KillQuest>(root, "Add Random Inventory", "Fossil", "0", "Osirium", "50", "100");
+		Set(kill, "killNum", 1);
+		TravelQuest travel = Quest<TravelQuest>(root, "Unlock Strata", "Strata 4");
+		travel.rowNum = 2;
+		travel.colNum = 3;
+		Set(root.GetComponent<Strata>(), "quests", new GameQuest[] { find, kill, travel });
 		root.SetActive(true);
+	}
+
+	// Under the Strata, a quest wakes after it, as its Awake needs; its reward is a treasure beside it.
+	private static T Quest<T>(GameObject root, string command, params string[] parameters) where T : GameQuest
+	{
+		GameObject quest = new GameObject(typeof(T).Name);
+		quest.transform.parent = root.transform;
+		TileTreasure reward = quest.AddComponent<TileTreasure>();
+		Set(reward, "commandName", command);
+		Set(reward, "paramList", parameters);
+		return quest.AddComponent<T>();
 	}
 
 	private static void BuildMeta()
@@ -101,7 +127,11 @@ public static class Scenes
 		head.AddComponent<StrataDialogue>();
 		head.AddComponent<IdleAnimPlayer>();
 		GameObject exit = Structure("ExitPortal", 22);
-		exit.AddComponent<ExitPortalStructure>().panelPrefab = Load("HUD/PortalPanel");
+		ExitPortalStructure portal = exit.AddComponent<ExitPortalStructure>();
+		portal.panelPrefab = Load("HUD/PortalPanel");
+		portal.title = "Strata 2";
+		portal.content = "Find the Star Ore and what lies under it.";
+		portal.targetScene = QUEST_STAGE;
 		root.SetActive(true);
 		foreach(GameObject structure in new[] { home, forge, rating, head, exit })
 			structure.SetActive(true);
@@ -134,7 +164,7 @@ public static class Scenes
 			for(int col = 0; col < cols; col++)
 			{
 				char c = layout[row][col];
-				GameObject tile = (GameObject)Object.Instantiate(Load("Tiles/" + tilePrefabs[c]), root.transform);
+				GameObject tile = (GameObject)Object.Instantiate(Load("Tiles/" + (treasures.ContainsKey(c) ? "Treasure" : tilePrefabs[c])), root.transform);
 				tile.name = "Tile_" + row + "_" + col;
 				tile.transform.position = new Vector3(col * Constants.DEFAULT_INTERVAL.x, -row * Constants.DEFAULT_INTERVAL.x,
 					Constants.TILE_ZPOS + row * 0.001f - col * 0.00001f);
@@ -143,6 +173,13 @@ public static class Scenes
 				st.Col = col;
 				if(c == 'M')
 					Set(st, "occupant", Load("Monsters/Goblin"));
+				if(c == 'J')
+					Set(st, "occupant", Load("Monsters/Jellyfish"));
+				if(treasures.ContainsKey(c))
+				{
+					Set(tile.GetComponent<TileTreasure>(), "commandName", treasures[c][0]);
+					Set(tile.GetComponent<TileTreasure>(), "paramList", treasures[c].Skip(1).ToArray());
+				}
 				tiles.Add(tile);
 			}
 

@@ -58,7 +58,7 @@ public class AddRandomInvCommand:TreasureCommand {
     public override void Execute() {
 		if(item != null) {
             Digger digger = Singleton<GameManager>.Instance.CurrentDigger;
-			digger.Inventory.AddItem(item, 1, true, sourceTile.gameObject);
+			digger.Inventory.AddItem(item, 1, true, sourceTile == null ? null : sourceTile.gameObject);
 		}
 	}
 }

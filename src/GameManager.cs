@@ -460,6 +460,8 @@ public class GameManager : Singleton<GameManager>
 	{
 		if(strataHud != null)
 			strataHud.notifHandler.PushMessage(message);
+		else if(metaHud != null)
+			metaHud.notifHandler.PushMessage(message);
 	}
 
 	public void AddIngameLabel(GameObject targetObj, string message)
@@ -587,7 +589,9 @@ public class GameManager : Singleton<GameManager>
 				saves.Add(data);
 			}
 			sceneName = data.strataScene;
-			if(data.resolved)
+			// A quest already resolved in the stored progress was paid on an earlier visit.
+			bool paid = questsProgress.ContainsKey(sceneName) && questsProgress[sceneName].Any(q => q.index == data.index && q.resolved);
+			if(data.resolved && !paid)
 			{
 				foreach(TreasureCommand command in data.rewards)
 				{

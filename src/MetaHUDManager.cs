@@ -368,7 +368,10 @@ public class MetaHUDManager :  MonoBehaviour
 					// Assumes an ExitPortalStructure exists in the scene; if none is found,
 					// reading panelPrefab throws.
 					ExitPortalStructure portal = GameObject.FindObjectOfType<ExitPortalStructure>();	
-					AddNewPanel(portal.panelPrefab);
+					PortalPanel panel = AddNewPanel(portal.panelPrefab).GetComponent<PortalPanel>();
+					panel.SetTitle(portal.title);
+					panel.SetContent(portal.content);
+					panel.TargetScene = portal.targetScene;
 				}					
 			};			
 		}	

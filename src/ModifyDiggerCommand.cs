@@ -81,9 +81,9 @@ public class ModifyDiggerCommand : TreasureCommand {
 
     public void AnimateDeco() {
         decoObj = sourceTile.GetDecoClone();
-        decoObj.transform.localScale = new Vector3(0.8f, 0.8f, 1.0f);
 
         if (decoObj != null) {
+            decoObj.transform.localScale = new Vector3(0.8f, 0.8f, 1.0f);
             // Timed boost: the HUD timer shows the deco's sprite while the deco shrinks away, and
             // the stat is applied immediately.
             if(this.duration != -1.0f) {
@@ -108,7 +108,6 @@ public class ModifyDiggerCommand : TreasureCommand {
 			    Hashtable settings = new Hashtable();
 			    settings.Add("flyPos", flyPos);
 
-                decoObj = sourceTile.GetDecoClone();
 			    FlyObject flyObj = decoObj.AddComponent<FlyObject>();
                 decoObj.transform.parent = mainCam.transform;
                 decoObj.transform.localScale = new Vector3(0.8f, 0.8f, 1.0f);
@@ -116,6 +115,9 @@ public class ModifyDiggerCommand : TreasureCommand {
 
                 UpgradeResolver.ResolveUpgrade(new KeyValuePair<string, string>(stat, val.ToString()), this.digger);
             }
+        } else {
+            // A tile with nothing to fly, such as where a monster fell, gives the boost at once.
+            UpgradeResolver.ResolveUpgrade(new KeyValuePair<string, string>(stat, val.ToString()), this.digger);
         }
     }
 

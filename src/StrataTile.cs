@@ -736,6 +736,8 @@ public class StrataTile : MonoBehaviour {
     treasure = null;
     TileTreasure tileTreasure = GetComponent<TileTreasure>();
     if (tileTreasure != null) {
+      // Destroy waits for the end of the frame, so the tile's own Start must not find it enabled.
+      tileTreasure.enabled = false;
       Destroy(tileTreasure);
     }
   }

@@ -36,6 +36,8 @@ public class TravelQuest : GameQuest
     
     void Start()
     {
+        // Load info
+        Singleton<GameManager>.Instance.LoadQuestProgress(this);
     }
 
     // Interface implementation
@@ -88,10 +90,19 @@ public class TravelQuest : GameQuest
     
     public override string GetProgressString()
     {
-        // The eight fields are joined with commas. This class does not override
-        // LoadProgressString, so the base no-op applies.
+        // The eight fields are joined with commas.
         return startRow.ToString() + "," + startCol.ToString() + "," + rowNum.ToString() + "," + colNum.ToString() + "," +
                 rowTraveled.ToString() + "," + colTraveled.ToString() + "," + rowReached.ToString() + "," + colReached.ToString();
+    }
+    
+    public override void LoadProgressString(string progress)
+    {
+        // The start is the shared static one, so only the distance travelled is taken back.
+        string[] fields = progress.Split(',');
+        rowTraveled = int.Parse(fields[4]);
+        colTraveled = int.Parse(fields[5]);
+        rowReached = bool.Parse(fields[6]);
+        colReached = bool.Parse(fields[7]);
     }
     
     public override float GetProgress()

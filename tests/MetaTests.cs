@@ -40,13 +40,15 @@ public class MetaTests
 	}
 
 	[Fact]
-	public void ExitPortalPanelTakesTheDiggerToTheStage()
+	public void ExitPortalPanelShowsTheStructuresStageAndTakesTheDiggerThere()
 	{
 		TestGame t = new TestGame(Scenes.META);
 
-		t.Run("tap 0 8", "wait 6", "tap 0 16", "wait 6", "tap 0 22", "wait 5", "press Portal", "press Confirm", "wait 5");
+		t.Run("tap 0 8", "wait 6", "tap 0 16", "wait 6", "tap 0 22", "wait 5", "press Portal");
+		Assert.Contains(Object.FindObjectOfType<PortalPanel>().GetComponentsInChildren<UILabel>(), l => l.text == "Strata 2");
+		t.Run("press Confirm", "wait 5");
 
-		Assert.Equal(Scenes.STAGE, Application.loadedLevelName);
+		Assert.Equal(Scenes.QUEST_STAGE, Application.loadedLevelName);
 		Assert.NotNull(t.Game.StrataHud);
 		Assert.Same(t.Tile(0, 0), t.Digger.CurrentTile);
 	}
