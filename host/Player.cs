@@ -11,9 +11,12 @@ public class Player
 {
 	public const float STEP = 1f / 30f;
 
-	public void Start(string scene)
+	/// <summary>With a seed, the random rolls (a generated stage, the monsters) repeat from run to run.</summary>
+	public void Start(string scene, int? seed = null)
 	{
 		Engine.Reset();
+		if(seed != null)
+			UnityEngine.Random.InitState(seed.Value);
 		Scenes.Register();
 		Engine.LoadScene(scene);
 		Wait(1f);

@@ -9,6 +9,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		string scene = Scenes.STAGE;
+		int? seed = null;
 		TextReader input = Console.In;
 		for(int i = 0; i < args.Length; i++)
 		{
@@ -16,12 +17,14 @@ public static class Program
 				Environment.SetEnvironmentVariable(Application.DATA_PATH_VARIABLE, args[++i]);
 			else if(args[i] == "--scene" && i + 1 < args.Length)
 				scene = args[++i];
+			else if(args[i] == "--seed" && i + 1 < args.Length)
+				seed = int.Parse(args[++i]);
 			else
 				input = File.OpenText(args[i]);
 		}
 
 		Player player = new Player();
-		player.Start(scene);
+		player.Start(scene, seed);
 		Console.WriteLine(player.Status());
 		string line;
 		while(!Engine.HasQuit && (line = input.ReadLine()) != null)

@@ -13,6 +13,7 @@ public static class Scenes
 {
 	public const string STAGE = "ModLevel1";
 	public const string QUEST_STAGE = "ModLevel2";
+	public const string GENERATED_STAGE = "ModLevel3";
 	public const string META = "MetaLevel1";
 	public const string FLUSHER = "SceneFlusher";
 
@@ -20,7 +21,7 @@ public static class Scenes
 	// 'J' open with a monster that drops a power-up; the other letters are the treasures below.
 	public static readonly string[] StageLayout = {
 		".......P",
-		"###T####",
+		"###T#KL#",
 		"########",
 		"#%...%##",
 		"#%M..%##",
@@ -42,6 +43,23 @@ public static class Scenes
 		"========",
 	};
 
+	// The generated stage: '?' is rolled by the Strata's TileRandomizer, as the level editor lays out
+	// a base grid. The hazard area goes under the top row at (1,1), and two pockets in random sectors.
+	public static readonly string[] GeneratedLayout = {
+		"..........M=",
+		"????????????",
+		"????????????",
+		"????????????",
+		"????????????",
+		"????????????",
+		"????????????",
+		"????????????",
+		"????????????",
+		"????????????",
+		"????????????",
+		"============",
+	};
+
 	// A treasure tile's command and its parameters.
 	private static readonly Dictionary<char, string[]> treasures = new Dictionary<char, string[]> {
 		{ 'R', new[] { "Add Random Inventory", "Fossil", "0", "Osirium", "50", "100" } },
@@ -51,6 +69,8 @@ public static class Scenes
 		{ 'X', new[] { "Modify Digger", "Max Energy", "10", "10" } },
 		{ 'B', new[] { "Add Trap", "Land Mine", "BOMB", "2" } },
 		{ 'U', new[] { "Unlock Strata", "Strata 3" } },
+		{ 'K', new[] { "Add Trap", "Spikes", "SPIKE", "2" } },
+		{ 'L', new[] { "Add Trap", "Rock Drop", "CAVE_IN", "1" } },
 	};
 
 	public static readonly string[] MetaLayout = {
@@ -62,6 +82,7 @@ public static class Scenes
 	{
 		Engine.RegisterScene(STAGE, BuildStage);
 		Engine.RegisterScene(QUEST_STAGE, BuildQuestStage);
+		Engine.RegisterScene(GENERATED_STAGE, BuildGeneratedStage);
 		Engine.RegisterScene(META, BuildMeta);
 		Engine.RegisterScene(FLUSHER, () => new GameObject("SceneFlusher").AddComponent<SceneFlusher>());
 	}
@@ -104,6 +125,32 @@ public static class Scenes
 		Set(reward, "commandName", command);
 		Set(reward, "paramList", parameters);
 		return quest.AddComponent<T>();
+	}
+
+	// The boulder rests on the top row and rolls east, onto the monster and into the edge, once the
+	// digger walks onto the tile before it.
+	private static void BuildGeneratedStage()
+	{
+		GameObject root = BuildStrata(GeneratedLayout, false, 3f, "Cave");
+		Strata strata = root.GetComponent<Strata>();
+		StrataArea area = new GameObject("HazardArea").AddComponent<StrataArea>();
+		area.transform.parent = root.transform;
+		area.MinRow = area.MaxRow = 1;
+		area.MinCol = area.MaxCol = 1;
+		area.Chunk = Load("Chunks/HazardArea").GetComponent<StrataChunk>();
+		Set(strata, "areas", new[] { area });
+		Set(strata, "chunks", new[] { Load("Chunks/Pocket").GetComponent<StrataChunk>() });
+		Set(strata, "chunkNum", new[] { 2 });
+		strata.sectorWidth = 4;
+		strata.sectorHeight = 4;
+		strata.fitArea = true;
+		strata.fitChunk = true;
+
+		TileBoulder boulder = ((GameObject)Object.Instantiate(Load("Strata-Atlantis/Boulder"), root.transform)).GetComponent<TileBoulder>();
+		boulder.currentTile = strata.GetTile(0, 8);
+		boulder.trigger = strata.GetTile(0, 7);
+		boulder.transform.position = boulder.currentTile.transform.position;
+		root.SetActive(true);
 	}
 
 	private static void BuildMeta()
@@ -164,7 +211,8 @@ public static class Scenes
 			for(int col = 0; col < cols; col++)
 			{
 				char c = layout[row][col];
-				GameObject tile = (GameObject)Object.Instantiate(Load("Tiles/" + (treasures.ContainsKey(c) ? "Treasure" : tilePrefabs[c])), root.transform);
+				GameObject prefab = c == '?' ? randomizer.GetNextTile(0) : Load("Tiles/" + (treasures.ContainsKey(c) ? "Treasure" : tilePrefabs[c]));
+				GameObject tile = (GameObject)Object.Instantiate(prefab, root.transform);
 				tile.name = "Tile_" + row + "_" + col;
 				tile.transform.position = new Vector3(col * Constants.DEFAULT_INTERVAL.x, -row * Constants.DEFAULT_INTERVAL.x,
 					Constants.TILE_ZPOS + row * 0.001f - col * 0.00001f);

@@ -159,19 +159,28 @@ public class StageTests
 	}
 
 	[Fact]
-	public void CaveInFillsTheOpenTileTheDiggerFacesWithRock()
+	public void PickedUpTrapsAreDeployedFromTheirButtonsRockAheadAndSpikesUnderAMonster()
 	{
 		TestGame t = new TestGame();
-		t.Digger.Traps.EquipByLevel(EquipmentSlot.CAVE_IN, 0, 1);
+		t.Run("tap 0 5", "wait 4", "tap 1 5", "wait 3", "tap 1 6", "wait 3");
+		Assert.Equal(2, t.Digger.Traps.GetItemNum("Spikes"));
+		Assert.Equal(1, t.Digger.Traps.GetItemNum("Rock Drop"));
 
-		t.Run("press Item1", "wait 1.5");
+		// The rock fills the open tile the digger faces.
+		t.Run("press Item2", "wait 1.5");
+		Assert.Equal(4, t.Tile(1, 6).TilePower);
+		Assert.Same(t.Tile(1, 6), t.Tile(1, 5).GetAdjacentTile(TileDirection.TILE_EAST));
 
-		StrataTile rock = t.Tile(0, 1);
-		Assert.Equal(4, rock.TilePower);
-		Assert.Equal("Tile_0_1", rock.name);
-		Assert.Same(rock, t.Tile(0, 0).GetAdjacentTile(TileDirection.TILE_EAST));
-		Assert.Same(rock, t.Tile(1, 1).GetAdjacentTile(TileDirection.TILE_NORTH));
-		Assert.Equal(0, t.Digger.Traps.GetItemNum("Rock Drop"));
+		// Spikes left on the way hurt a monster that comes over them.
+		t.Run("swipe 0 5 0 4", "wait 3", "tap 0 2", "wait 3", "press Item1", "wait 1.5", "tap 0 0", "wait 3");
+		Assert.IsType<SpikeCommand>(t.Tile(0, 2).Trap);
+		StrataTile start = t.Tile(0, 3);
+		start.SetOccupant((GameObject)Resources.Load("Prefabs/Monsters/Goblin"));
+		start.SpawnOccupant();
+		Digger goblin = Object.FindObjectsOfType<Monster>().Select(m => m.GetComponent<Digger>()).First(d => d.CurrentTile == start);
+		for(int i = 0; i < 900 && goblin.Hp == goblin.MaxHp; i++)
+			t.Player.Frames(1);
+		Assert.Equal(goblin.MaxHp - 10, goblin.Hp);
 	}
 
 	[Fact]

@@ -12,11 +12,11 @@ public sealed class TestGame
 	public readonly Player Player = new Player();
 	public readonly string DataPath;
 
-	public TestGame(string scene = Scenes.STAGE, string dataPath = null)
+	public TestGame(string scene = Scenes.STAGE, string dataPath = null, int? seed = null)
 	{
 		DataPath = dataPath ?? Directory.CreateTempSubdirectory("digtest").FullName;
 		Environment.SetEnvironmentVariable(Application.DATA_PATH_VARIABLE, DataPath);
-		Player.Start(scene);
+		Player.Start(scene, seed);
 	}
 
 	public GameManager Game { get { return GameManager.Instance; } }
