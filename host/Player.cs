@@ -90,10 +90,12 @@ public class Player
 		return null;
 	}
 
-	// A HUD or panel button by its object name; copies made by Instantiate carry "(Clone)".
+	// A HUD or panel button by its object name (copies made by Instantiate carry "(Clone)"), or else
+	// by the text of its label, for buttons that share a name.
 	private string Press(string name)
 	{
-		GameObject button = UnityEngine.Object.FindObjectsOfType<GameObject>().FirstOrDefault(go => go.name == name || go.name == name + "(Clone)");
+		GameObject button = UnityEngine.Object.FindObjectsOfType<GameObject>().FirstOrDefault(go => go.name == name || go.name == name + "(Clone)")
+			?? UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.text == name).Select(l => l.transform.parent.gameObject).FirstOrDefault();
 		if(button == null || !UICamera.SimulatePress(button, true))
 			return "no button " + name;
 		Frames(1);

@@ -73,8 +73,10 @@ public static class Scenes
 		{ 'L', new[] { "Add Trap", "Rock Drop", "CAVE_IN", "1" } },
 	};
 
+	// The hub's forge stands in a dip, where its tutorial steps lead.
 	public static readonly string[] MetaLayout = {
 		"........................",
+		"################...#####",
 		"========================",
 	};
 
@@ -156,10 +158,11 @@ public static class Scenes
 	private static void BuildMeta()
 	{
 		GameObject root = BuildStrata(MetaLayout, true, 3f, "Home");
+		root.GetComponent<Strata>().tutorial = true;
 		GameObject home = Structure("Home", 2);
 		home.tag = "Home";
 		home.AddComponent<SellStructure>();
-		GameObject forge = Structure("Forge", 6);
+		GameObject forge = Structure("Forge", 16, 1);
 		forge.AddComponent<UpgradeStructure>().structName = "Forge";
 		GameObject rating = Structure("Rating", 10);
 		rating.AddComponent<RatingTrigger>().talkOffset = new Vector3(0f, 0.2f, 0f);
@@ -184,12 +187,12 @@ public static class Scenes
 			structure.SetActive(true);
 	}
 
-	// A structure is an inactive object over a top-row tile with a trigger box, switched on with the scene.
-	private static GameObject Structure(string name, int col)
+	// A structure is an inactive object over a tile with a trigger box, switched on with the scene.
+	private static GameObject Structure(string name, int col, int row = 0)
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
-		go.transform.position = new Vector3(col * Constants.DEFAULT_INTERVAL.x, 0f, 0f);
+		go.transform.position = new Vector3(col * Constants.DEFAULT_INTERVAL.x, -row * Constants.DEFAULT_INTERVAL.x, 0f);
 		BoxCollider box = go.AddComponent<BoxCollider>();
 		box.isTrigger = true;
 		box.size = new Vector3(0.4f, 0.4f, 20f);

@@ -80,6 +80,8 @@ public class MetaHUDManager :  MonoBehaviour
 
 		InitWipeButton();
 		
+		InitRestoreButtons();
+		
 		/* Disable Receipt Panel */
 		receiptPanel.gameObject.SetActive(false);
 	}
@@ -278,7 +280,21 @@ public class MetaHUDManager :  MonoBehaviour
 	
 	public void EnableRestoreButtons(GameObject targetObj = null)
 	{	
-
+		if (StrataHUDManager.GUI_MODAL_PRESENT)
+		{
+		    return;
+		}
+		
+		restoreButtonGroup.SetActive(true);
+		UpdateRestoreButtonLabels();
+		
+		if (targetObj)
+		{
+			UIAttacher attacher = restoreButtonGroup.AddComponent<UIAttacher>();
+			attacher.TargetObj = targetObj;
+			attacher.offset = new Vector2(0f, .6f);
+			attacher.UICamera = uiCamera;
+		}
 	}
 	
 	/// <summary>
@@ -446,6 +462,20 @@ public class MetaHUDManager :  MonoBehaviour
 	
 	public void EnableSellButton(GameObject targetObj = null)
 	{
+		if (StrataHUDManager.GUI_MODAL_PRESENT)
+		{
+		    return;
+		}
+		
+		sellButton.SetActive(true);
+		
+		if (targetObj)
+		{
+			UIAttacher attacher = sellButton.AddComponent<UIAttacher>();
+			attacher.TargetObj = targetObj;
+			attacher.offset = new Vector2(0f, .3f);
+			attacher.UICamera = uiCamera;
+		}
 	}
 	
 	public void DisableSellButton()

@@ -27,12 +27,8 @@ public class MetaTests
 		TestGame t = new TestGame(Scenes.META);
 		t.Digger.Inventory.AddItem("Star Ore", 2, false, null);
 		t.Digger.Inventory.AddItem("Fossil", 1, false, null);
-		t.Run("tap 0 5", "wait 4", "tap 0 10", "wait 4");
-		GameObject convert = Object.FindObjectsOfType<UILabel>().First(l => l.text == "Convert").transform.parent.gameObject;
-
-		Assert.True(UICamera.SimulatePress(convert, true));
-		UICamera.SimulatePress(convert, false);
-		t.Run("press Convert0");
+		// The stand's two buttons share a name, so the host presses this one by its label.
+		t.Run("tap 0 5", "wait 4", "tap 0 10", "wait 4", "press Convert", "press Convert0");
 
 		Assert.Equal(1, t.Digger.Inventory.GetItemNum("Star Ore"));
 		Assert.Equal(2, t.Digger.Inventory.GetItemNum("Fossil"));
@@ -51,5 +47,95 @@ public class MetaTests
 		Assert.Equal(Scenes.QUEST_STAGE, Application.loadedLevelName);
 		Assert.NotNull(t.Game.StrataHud);
 		Assert.Same(t.Tile(0, 0), t.Digger.CurrentTile);
+	}
+
+	// The forge stands in the dip, under (0,16).
+	private static TestGame AtTheForge(int coins)
+	{
+		TestGame t = new TestGame(Scenes.META);
+		t.Digger.Inventory.AddCoins(coins);
+		t.Run("tap 0 8", "wait 6", "tap 0 16", "wait 6", "press Upgrade");
+		Assert.NotNull(Object.FindObjectOfType<EquipMainPanel>());
+		return t;
+	}
+
+	[Fact]
+	public void TheForgeUpgradesAToolAndATrapAfterTheWaitAndItsUpgradeStepLeadsToTheHeadsTalk()
+	{
+		TestGame t = AtTheForge(40);
+		Assert.True(t.Game.Paused);
+
+		t.Run("press Upgrade0", "press Upgrade5");
+		Assert.Equal(10, t.Digger.Inventory.GetItemNum("Coins"));
+		Assert.Equal(1, t.Digger.DigPower);
+		t.Run("wait 2.5");
+		Assert.Equal(2, t.Digger.DigPower);
+		Assert.Equal("Shovel", t.Digger.Equipment.EquipmentList[EquipmentSlot.DIGGING_TOOL]);
+		Assert.Equal(3, t.Digger.Traps.GetItemNum("Land Mine"));
+
+		t.Run("press Close");
+		Assert.Null(Object.FindObjectOfType<EquipMainPanel>());
+		Assert.False(t.Game.Paused);
+		Assert.True(t.Game.MetaHud.upgradeButton.activeSelf);
+
+		// With the upgrade step done, the forge's tutorial sends the digger back to the head.
+		t.Run("tap 0 20", "wait 4", "tap 0 21", "wait 2", "tap 0 13", "wait 6", "press Talk");
+		Assert.True(t.Game.tutorialHandler.IsDone(TutorialType.GATHER));
+		Assert.NotNull(Object.FindObjectOfType<DialoguePanel>());
+	}
+
+	[Fact]
+	public void TheForgeRefusesAnUpgradeWhoseRecipeIsNotCovered()
+	{
+		TestGame t = AtTheForge(15);
+
+		Assert.Equal("no button Upgrade4", t.Run("press Upgrade4"));
+		t.Run("press Upgrade0", "wait 2.5");
+		// The drill needs 50 coins and two Star Ore.
+		Assert.Equal("no button Upgrade0", t.Run("press Upgrade0"));
+		Assert.Equal(5, t.Digger.Inventory.GetItemNum("Coins"));
+		Assert.Equal("Shovel > Drill: 50 Coins 2 Star Ore", Object.FindObjectOfType<EquipMainPanel>().itemLabels[0].text);
+	}
+
+	[Fact]
+	public void SellingAtHomeTurnsTheTreasuresIntoCoinsListsTheTotalAndKeepsTheRest()
+	{
+		TestGame t = new TestGame(Scenes.META);
+		t.Digger.Inventory.AddItem("Star Ore", 2, false, null);
+		t.Digger.Inventory.AddItem("Osirium", 1, false, null);
+		t.Digger.Inventory.AddItem("Amulet", 1, false, null);
+
+		t.Run("tap 0 2", "wait 3", "press Sell");
+
+		ReceiptPanel receipt = Object.FindObjectOfType<ReceiptPanel>();
+		Assert.Equal("Star Ore x2: 10\nOsirium x1: 15\n", receipt.itemsLabel.text);
+		Assert.Equal("Coins: 25", receipt.totalLabel.text);
+		Assert.Equal(25, t.Digger.Inventory.GetItemNum("Coins"));
+		Assert.Equal(0, t.Digger.Inventory.GetItemNum("Star Ore"));
+		Assert.Equal(1, t.Digger.Inventory.GetItemNum("Amulet"));
+		Assert.Equal(1, t.Digger.Traps.GetItemNum("Dynamite"));
+
+		t.Run("press Close");
+		Assert.Null(Object.FindObjectOfType<ReceiptPanel>());
+		Assert.False(t.Game.Paused);
+	}
+
+	[Fact]
+	public void EachRestoreButtonAtHomeRestoresItsStatAndChargesTheDifference()
+	{
+		TestGame t = new TestGame(Scenes.META);
+		t.Digger.Inventory.AddCoins(100);
+		// Walking past Home hides its buttons, and coming back shows them again.
+		t.Run("tap 0 5", "wait 4", "tap 0 2", "wait 3");
+		t.Digger.Hp -= 30;
+		t.Digger.Durability -= 20;
+		t.Digger.LightStat.SetLightPercentage(0.5f);
+
+		t.Run("press RestoreHp", "press RestoreTool", "press RestoreLight");
+
+		Assert.Equal(t.Digger.MaxHp, t.Digger.Hp);
+		Assert.Equal(t.Digger.MaxDurability, t.Digger.Durability);
+		Assert.Equal(1f, t.Digger.LightStat.GetLightPercentage());
+		Assert.Equal(100 - 30 - 20 - 50, t.Digger.Inventory.GetItemNum("Coins"));
 	}
 }
