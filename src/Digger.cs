@@ -160,7 +160,10 @@ public class Digger : MonoBehaviour {
 				// resolve equipment
 				equipment.ResolveEquipments();
 
+				// Sizing the light anew starts a full burn, so the loaded burn is put back.
+				float lightPercentage = lightSource.GetLightPercentage();
 				lightSource.UpdateLightSize(lightPower, currentStrata.Darkness);
+				lightSource.SetLightPercentage(lightPercentage);
 
 			}
 			else {

@@ -100,8 +100,6 @@ public class LightSource : MonoBehaviour
 
     public void UpdateLightSize(float lightPower, float darkness)
     {
-        // The parameter lightPower is compared with darkness here, but the branches below use the
-        // field this.lightPower, so the two checks can disagree.
         if (lightPower < darkness)
         {
             // If we are in stronger darkness, change to small already for all
@@ -116,14 +114,14 @@ public class LightSource : MonoBehaviour
             }
         }
 
-        else if (this.lightPower > darkness)
+        else if (lightPower > darkness)
         {
-            if (this.lightPower - darkness == 1)
+            if (lightPower - darkness == 1)
             {
                 Init(LightSize.MEDLARGE);
             }
 
-            else if (this.lightPower - darkness >= 1 && this.lightPower - darkness < 3)
+            else if (lightPower - darkness >= 1 && lightPower - darkness < 3)
             {
                 Init(LightSize.LARGE);
             }

@@ -783,6 +783,8 @@ public class SaveManager {
 
 		reader.ReadToFollowing ("Stash");
 		XmlReader stashReader = reader.ReadSubtree ();
+		// The saved stash already counts what the equips above put in it.
+		equipment.Stash.Clear ();
 		while (stashReader.ReadToFollowing ("Item")) {
 			equipment.AddToStash (stashReader.GetAttribute ("name"), int.Parse (stashReader.GetAttribute ("num")));
 		}
@@ -832,7 +834,11 @@ public class SaveManager {
 			int num = int.Parse (reader.GetAttribute ("num"));
 			EquipmentSlot slot = (EquipmentSlot)System.Enum.Parse (typeof(EquipmentSlot), reader.GetAttribute ("slot"));
 			int level = int.Parse (reader.GetAttribute ("level"));
-			traps.EquipByLevel (slot, level, num);
+			// A trap picked up by name has no level, so it is equipped by name, as LoadEquipment does.
+			if (level < 0)
+				traps.EquipTrap (slot, reader.GetAttribute ("name"), num);
+			else
+				traps.EquipByLevel (slot, level, num);
 		}
 		reader.Close ();
 	}
@@ -1357,9 +1363,6 @@ public class SaveManager {
             tile.SpriteRef.SetSprite(int.Parse(ReadDataElement(reader, "SpriteId")));
         }
 
-        // Treasure, deco, light and hint sections are restored only when the tile also has an
-        // effect. A saved tile with a treasure but no effect keeps its Treasure subtree unread,
-        // and the next ReadToFollowing inside this tile subtree skips over it.
         if (hasEffect) {
 			reader.ReadToFollowing ("Effect");
 			// An Effect element is always written, but only tiles that had an effect carry a
@@ -1373,23 +1376,22 @@ public class SaveManager {
 				}
 				ParseTileEffect(reader, tile);
 			}
-
-			if (hasTreasure) {
-				reader.ReadToFollowing ("Treasure");
-				LoadTreasure (reader.ReadSubtree (), tile);
-			}
-			if (hasDeco) {
-				reader.ReadToFollowing ("Decos");
-				LoadDeco (reader.ReadSubtree (), tile);
-			}
-			if (hasLight) {
-				reader.ReadToFollowing ("LightSource");
-				LoadLightSource (reader.ReadSubtree (), tile);
-			}
-			if (hasHint) {
-				reader.ReadToFollowing ("TileHint");
-				LoadHint (reader.ReadSubtree (), tile);
-			}
+		}
+		if (hasTreasure) {
+			reader.ReadToFollowing ("Treasure");
+			LoadTreasure (reader.ReadSubtree (), tile);
+		}
+		if (hasDeco) {
+			reader.ReadToFollowing ("Decos");
+			LoadDeco (reader.ReadSubtree (), tile);
+		}
+		if (hasLight) {
+			reader.ReadToFollowing ("LightSource");
+			LoadLightSource (reader.ReadSubtree (), tile);
+		}
+		if (hasHint) {
+			reader.ReadToFollowing ("TileHint");
+			LoadHint (reader.ReadSubtree (), tile);
 		}
 		if (hasTutorial) {
 			reader.ReadToFollowing ("Tutorial");
@@ -1573,15 +1575,19 @@ public class SaveManager {
 	public void LoadHint(XmlReader reader, StrataTile tile) {
 		TileHintType hintType = (TileHintType) System.Enum.Parse (typeof(TileHintType), ReadDataElement (reader, "Type"));
 		if (hintType == TileHintType.SPARKLE) {
-			SparkleHint sh = tile.gameObject.AddComponent <SparkleHint> ();
+			SparkleHint sh = tile.GetComponent<SparkleHint> ();
+			if (sh == null)
+				sh = tile.gameObject.AddComponent <SparkleHint> ();
 			sh.anims = new List<string> ();
-			// Reads HintAnim entries until none remain, which moves the reader past MinScale.
-			// ReadDataElement then returns an empty value for MinScale and MaxScale.
-			while (reader.ReadToFollowing ("HintAnim")) {
-				reader.Read ();
-				sh.anims.Add (reader.Value);
+			// Reads the HintAnim entries up to MinScale, which follows them.
+			while (reader.Read () && reader.Name != "MinScale") {
+				if (reader.NodeType == XmlNodeType.Element && reader.Name == "HintAnim") {
+					reader.Read ();
+					sh.anims.Add (reader.Value);
+				}
 			}
-			sh.minScale = float.Parse(ReadDataElement (reader, "MinScale"));
+			reader.Read ();
+			sh.minScale = float.Parse(reader.Value);
 			sh.maxScale = float.Parse (ReadDataElement (reader, "MaxScale"));
 			tile.UpdateHintInfo ();
 		}
@@ -1613,6 +1619,11 @@ public class SaveManager {
 	}
 
 	public void LoadDeco(XmlReader reader, StrataTile tile) {
+		// The saved decorations stand in for those the tile was built with.
+		Transform builtDeco = tile.transform.Find (Constants.DECO_PARENT_NAME);
+		if (builtDeco != null) {
+			Object.DestroyImmediate (builtDeco.gameObject);
+		}
 		GameObject decoHolder = new GameObject ();
 		decoHolder.name = "Deco";
 		decoHolder.transform.parent = tile.transform;
@@ -1644,6 +1655,7 @@ public class SaveManager {
 				sp.SetSprite (sd, sprite);
 			}
 		}
+		tile.RefreshDeco ();
 		reader.Close ();
 	}
 
@@ -1659,7 +1671,9 @@ public class SaveManager {
 	}
 
 	public void LoadTreasure(XmlReader reader, StrataTile tile) {
-		TileTreasure treasure = tile.gameObject.AddComponent<TileTreasure>();
+		TileTreasure treasure = tile.GetComponent<TileTreasure>();
+		if (treasure == null)
+			treasure = tile.gameObject.AddComponent<TileTreasure>();
 		treasure.finite = bool.Parse(ReadDataElement (reader, "Finite"));
 		treasure.CommandName = ReadDataElement (reader, "Command");
 		ArrayList list = new ArrayList ();

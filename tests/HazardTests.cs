@@ -83,11 +83,23 @@ public class HazardTests
 	[Fact]
 	public void ABoulderAndTheHazardTilesComeBackWhenASaveIsContinued()
 	{
-		TestGame t = new TestGame(Scenes.GENERATED_STAGE, null, SEED);
+		// This seed places a pocket with a Star Ore.
+		TestGame t = new TestGame(Scenes.GENERATED_STAGE, null, 3);
+		StrataTile[] treasures = Object.FindObjectsOfType<TileTreasure>().Select(tt => tt.GetComponent<StrataTile>()).Where(tile => tile != null).ToArray();
+		Assert.NotEmpty(treasures);
 		t.Run("tap 0 5", "wait 3", "quit");
 
 		TestGame again = new TestGame(Scenes.STAGE, t.DataPath);
 		Assert.Equal(Scenes.GENERATED_STAGE, Application.loadedLevelName);
+		// A pocket's treasure has no effect, and comes back with its hint.
+		Assert.All(treasures.Select(tile => again.Tile(tile.Row, tile.Col)), tile => Assert.NotNull(tile.GetComponent<SparkleHint>()));
+		Assert.All(treasures.Select(tile => again.Tile(tile.Row, tile.Col)), tile => Assert.NotNull(tile.GetComponent<TileTreasure>()));
+		// Dug open as a dig would, it gives its item and its decoration goes.
+		StrataTile ore = again.Tile(treasures[0].Row, treasures[0].Col);
+		ore.ApplyDamage(ore.TilePower, TileDirection.TILE_SOUTH);
+		ore.ResolveTreasure();
+		Assert.Equal(1, again.Digger.Inventory.GetItemNum("Star Ore"));
+		Assert.Empty(ore.GetComponentsInChildren<StrataDeco>());
 		Assert.IsType<SpawnEffect>(again.Tile(1, 3).Effect);
 		Assert.IsType<ChainDamageEffect>(again.Tile(2, 4).Effect);
 		Assert.Same(again.Tile(0, 8), Object.FindObjectOfType<TileBoulder>().currentTile);
