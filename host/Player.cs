@@ -40,7 +40,10 @@ public class Player
 		switch(parts[0])
 		{
 			case "tap":
-				error = numbers.Length == 2 ? Swipe(numbers) : "usage: tap ROW COL";
+				if(numbers.Length == 0)
+					Touch();
+				else
+					error = numbers.Length == 2 ? Swipe(numbers) : "usage: tap [ROW COL]";
 				break;
 			case "swipe":
 				error = numbers.Length >= 2 && numbers.Length % 2 == 0 ? Swipe(numbers) : "usage: swipe ROW COL ROW COL ...";
@@ -69,10 +72,20 @@ public class Player
 		return error ?? Status();
 	}
 
+	// A touch down and up in the middle of the screen, for scenes without tiles.
+	private void Touch()
+	{
+		Vector3 middle = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+		Input.SimulateMouse(middle, true);
+		Frames(1);
+		Input.SimulateMouse(middle, false);
+		Frames(1);
+	}
+
 	// A touch goes down on the first tile, moves over the others and comes up on the last.
 	private string Swipe(int[] cells)
 	{
-		Strata strata = GameManager.Instance.CurrentStrata;
+		Strata strata = UnityEngine.Object.FindObjectOfType<Strata>();
 		if(strata == null || Camera.main == null)
 			return "no stage to touch";
 		for(int i = 0; i < cells.Length; i += 2)
@@ -106,7 +119,9 @@ public class Player
 
 	public string Status()
 	{
-		Digger digger = Engine.HasQuit ? null : GameManager.Instance.CurrentDigger;
+		// Scenes without a stage run with no GameManager, and looking at them must not make one.
+		GameManager manager = Engine.HasQuit ? null : UnityEngine.Object.FindObjectOfType<GameManager>();
+		Digger digger = manager == null ? null : manager.CurrentDigger;
 		string text = "scene " + Application.loadedLevelName;
 		if(digger == null || digger.CurrentTile == null)
 			return text;

@@ -8,7 +8,7 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		string scene = Scenes.STAGE;
+		string scene = Scenes.OPENING;
 		int? seed = null;
 		TextReader input = Console.In;
 		for(int i = 0; i < args.Length; i++)

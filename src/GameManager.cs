@@ -89,6 +89,10 @@ public class GameManager : Singleton<GameManager>
 		// Strings come first because SetupScene asks StrFactory for the hero prefab name.
 		CreateStringsFactory();
 
+		// A manager made in the opening leaves continuing to its Load Game button.
+		if(Application.loadedLevelName == "OpeningScene")
+			return;
+
 		// A "FromEnding" flag skips loading the saved scene once and is then removed.
 		if(!PlayerPrefs.HasKey("FromEnding") || PlayerPrefs.GetString("FromEnding") == "false")
 			saveManager.LoadSavedScene();
@@ -109,8 +113,9 @@ public class GameManager : Singleton<GameManager>
 
 	private void SetupScene()
 	{
-		// Guards against setting up twice; UnmarkAsInitialized resets it for the next scene.
-		if(initialized)
+		// Guards against setting up twice; UnmarkAsInitialized resets it for the next scene. A scene
+		// with no stage, such as the opening or the ending, has nothing to set up.
+		if(initialized || strata == null)
 			return;
 		iconManager = new IconSpriteManager();
 		CreateInvFactory();
@@ -282,8 +287,10 @@ public class GameManager : Singleton<GameManager>
 
 	public void CreateStringsFactory()
 	{
-		InstantiatePrefab("Strings",
-			(GameObject) Resources.Load(STRINGS_FACTORY_PREFAB), "StringsFactory");
+		// Kept as the manager's own, as the factory does not register itself in the opening or the
+		// ending, where a manager can be made.
+		stringsFactory = InstantiatePrefab("Strings",
+			(GameObject) Resources.Load(STRINGS_FACTORY_PREFAB), "StringsFactory").GetComponent<StringsFactory>();
 	}
 
 	public void CreateInvFactory()
@@ -370,12 +377,6 @@ public class GameManager : Singleton<GameManager>
 			pool.name = "MarkerPool";
 		}
 
-		// Coming from the title screen, the title flow handles loading, so setup is skipped once.
-		if (fromTitle) {
-			fromTitle = false;
-			return;
-		}
-
 		// A pending scene load with save data leaves to load the saved scene and skips setup here.
 		if (loadScene && saveManager.HasSaveData()) {
 			loadScene = false;
@@ -383,6 +384,14 @@ public class GameManager : Singleton<GameManager>
 			return;
 		}
 		loadScene = false;
+
+		// Coming from the title screen, setup is skipped once if the manager has already set this
+		// scene up; one made in the opening has not.
+		if (fromTitle) {
+			fromTitle = false;
+			if (initialized)
+				return;
+		}
 
 		AchievementManager.PostStageProgress();
 		SetupScene();

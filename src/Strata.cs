@@ -200,8 +200,8 @@ public class Strata : MonoBehaviour
 		    levelName == "ModLevel10" || 
 		    levelName == "EgyptLevel1" ||
 		    levelName == "EgyptLevel10" ||
-		    levelName == "AtlantisLevel1" ||
-		    levelName == "AtlantisLevel10" ||
+		    levelName == "AtlanLevel1" ||
+		    levelName == "AtlanLevel10" ||
 		    levelName == "MetaLevel1")
 		{
 			// Only these scenes send a start event to analytics.

@@ -32,9 +32,9 @@ public class TrapState : CharacterState
                 tutorialHandler.Activate(TutorialType.DYNAMITE_RUN);
                 StrataTile currentTile = digger.CurrentTile;
 
-                // A time bomb placed on this one tile in the title-screen tutorial completes both
+                // A time bomb placed on the dynamite tile in the title-screen tutorial completes both
                 // dynamite steps.
-                if (currentTile.Row == 4 && currentTile.Col == 5)
+                if (currentTile.Row == 13 && currentTile.Col == 4)
                 {
                     tutorialHandler.MarkAsDone(TutorialType.DYNAMITE_BUTTON);
                     tutorialHandler.MarkAsDone(TutorialType.DYNAMITE_RUN);

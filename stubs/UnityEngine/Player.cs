@@ -32,10 +32,10 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public TouchPhase phase { get; }
-		public Vector2 position { get; }
-		public Vector2 deltaPosition { get; }
-		public float deltaTime { get; }
+		public TouchPhase phase { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
 	}
 
 	public static class Application
@@ -111,7 +111,7 @@ namespace UnityEngine
 		private static bool up;
 		private static Vector3 mouse;
 		private static readonly HashSet<string> keysDown = new HashSet<string>();
-		private static readonly Touch[] touches = new Touch[0];
+		private static Touch[] touches = new Touch[0];
 
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static int touchCount { get { return touches.Length; } }
@@ -128,6 +128,8 @@ namespace UnityEngine
 			down = pressed && !held;
 			up = !pressed && held;
 			held = pressed;
+			// A finger on a phone is a touch as well as the first button.
+			touches = pressed || up ? new[] { new Touch { phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : TouchPhase.Stationary, position = position } } : new Touch[0];
 		}
 
 		/// <summary>Host input: a key pressed on the next frame.</summary>
@@ -138,6 +140,8 @@ namespace UnityEngine
 		{
 			down = up = false;
 			keysDown.Clear();
+			if(!held)
+				touches = new Touch[0];
 		}
 	}
 
