@@ -51,6 +51,20 @@ public class Player
 			case "press":
 				error = Press(args);
 				break;
+			case "pinch":
+				if(args == "in" || args == "out")
+					Pinch(args == "out");
+				else
+					error = "usage: pinch in|out";
+				break;
+			case "leave":
+				Engine.SetFocus(false);
+				Frames(1);
+				break;
+			case "return":
+				Engine.SetFocus(true);
+				Frames(1);
+				break;
 			case "key":
 				Input.SimulateKey(args);
 				Frames(1);
@@ -70,6 +84,22 @@ public class Player
 				break;
 		}
 		return error ?? Status();
+	}
+
+	// Two fingers moving apart (out) or together (in) across the middle of the screen for a third
+	// of a second.
+	private void Pinch(bool apart)
+	{
+		Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
+		Vector2 step = new Vector2(apart ? 10f : -10f, 0f);
+		for(int i = 1; i <= 10; i++)
+		{
+			Vector2 spread = new Vector2((apart ? 50f : 150f) + i * step.x, 0f);
+			Input.SimulateTouches(
+				new Touch { phase = TouchPhase.Moved, position = middle - spread, deltaPosition = step * -1f, deltaTime = STEP },
+				new Touch { phase = TouchPhase.Moved, position = middle + spread, deltaPosition = step, deltaTime = STEP });
+			Frames(1);
+		}
 	}
 
 	// A touch down and up in the middle of the screen, for scenes without tiles.
@@ -127,8 +157,9 @@ public class Player
 			return text;
 		InventoryHandler inv = digger.Inventory;
 		string items = string.Join(", ", inv.GetItemList().Concat(digger.Traps.GetItemList()).Where(kv => kv.Key != "Coins").Select(kv => kv.Key + " " + kv.Value));
-		return text + string.Format(" | digger {0} {1} {2} | life {3}/{4} | energy {5}/{6} | dig power {7} | coins {8} | items {9}",
+		return text + string.Format(" | digger {0} {1} {2} | life {3}/{4} | energy {5}/{6} | dig power {7} | coins {8} | items {9} | view {10}",
 			digger.CurrentTile.Row, digger.CurrentTile.Col, digger.CurrentState == null ? "-" : digger.CurrentState.GetType().Name,
-			digger.Hp, digger.MaxHp, digger.Durability, digger.MaxDurability, digger.DigPower, inv.GetItemNum("Coins"), items == "" ? "none" : items);
+			digger.Hp, digger.MaxHp, digger.Durability, digger.MaxDurability, digger.DigPower, inv.GetItemNum("Coins"), items == "" ? "none" : items,
+			Camera.main == null ? "-" : Camera.main.orthographicSize.ToString("0.##", CultureInfo.InvariantCulture));
 	}
 }

@@ -238,21 +238,69 @@ public class StageTests
 	}
 
 	[Fact]
-	public void LeavingTheAppSavesPausesAndSchedulesTheFourReminders()
+	public void LeavingTheAppSavesPausesAndSchedulesTheFourRemindersThatReturningCancels()
 	{
 		TestGame t = new TestGame();
 		t.Run("tap 0 2", "wait 2");
 		System.IO.StringWriter console = new System.IO.StringWriter();
 		System.Console.SetOut(console);
 
-		Engine.SetFocus(false);
+		t.Run("leave");
+		string left = console.ToString();
+		t.Run("return");
 
 		System.Console.SetOut(new System.IO.StreamWriter(System.Console.OpenStandardOutput()) { AutoFlush = true });
 		Assert.True(t.Game.Paused);
 		Assert.NotNull(Object.FindObjectOfType<PausePanel>());
 		Assert.Contains("<Column>2</Column>", System.IO.File.ReadAllText(System.IO.Path.Combine(t.DataPath, "player.xml")));
-		string[] days = console.ToString().Split('\n').Where(l => l.StartsWith("Notification in")).Select(l => l.Split(' ')[2]).ToArray();
+		string[] days = left.Split('\n').Where(l => l.StartsWith("Notification in")).Select(l => l.Split(' ')[2]).ToArray();
 		Assert.Equal(new[] { "86400", "259200", "604800", "2419200" }, days);
+		Assert.Contains("Notifications cancelled", console.ToString().Substring(left.Length));
+	}
+
+	[Fact]
+	public void APinchZoomsTheViewWithinItsBoundsAndStopsAWalkButNotWhileTheAmuletHoldsTheView()
+	{
+		TestGame t = new TestGame(Scenes.QUEST_STAGE);
+		t.Run("wait 1", "tap 0 2", "wait 2", "tap 0 6", "wait 0.5", "pinch in", "wait 3");
+		Assert.Equal(5f, Camera.main.orthographicSize);
+		Assert.True(t.Digger.CurrentTile.Col < 6);
+
+		t.Run("pinch out", "pinch out", "pinch out");
+		Assert.Equal(1.7f, Camera.main.orthographicSize, 3);
+
+		t.Run("tap 0 1", "wait 3", "tap 1 1", "wait 3", "tap 2 1", "wait 3", "tap 2 2");
+		while(t.Tile(2, 2).TilePower > 0)
+			t.Player.Frames(1);
+		t.Run("wait 1", "pinch in");
+		Assert.True(t.Digger.CamHandler.lockZoom);
+		Assert.Equal(1.7f, Camera.main.orthographicSize, 3);
+	}
+
+	[Fact]
+	public void InTestModeEveryStageIsOpenTheTestItemsAreHeldAndNothingIsSaved()
+	{
+		string data = System.IO.Directory.CreateTempSubdirectory("digtest").FullName;
+		System.Environment.SetEnvironmentVariable(Application.DATA_PATH_VARIABLE, data);
+		Player player = new Player();
+		// As the developer sets it on the digger's prefab before the game starts.
+		Engine.Reset();
+		((GameObject)Resources.Load("Prefabs/Characters/DiggerAni")).GetComponent<Digger>().gameState = GameState.TEST;
+		Scenes.Register();
+		Engine.LoadScene(Scenes.STAGE);
+		player.Wait(1f);
+		Digger digger = GameManager.Instance.CurrentDigger;
+
+		Assert.DoesNotContain(GameManager.Instance.Stages.LockedList.Keys, k => k.StartsWith("Strata"));
+		Assert.Equal("Mine Field", digger.Traps.traps[EquipmentSlot.BOMB]);
+		Assert.Equal("Dynamite Barrel", digger.Traps.traps[EquipmentSlot.TIME_BOMB]);
+		Assert.Equal("Core Drill", digger.Equipment.EquipmentList[EquipmentSlot.DIGGING_TOOL]);
+		Assert.Equal("Power Core", digger.Equipment.EquipmentList[EquipmentSlot.POWER]);
+		player.Run("tap 0 3");
+		player.Run("wait 2");
+		player.Run("quit");
+		Assert.Empty(System.IO.Directory.GetFiles(data, "player*"));
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]

@@ -132,6 +132,9 @@ namespace UnityEngine
 			touches = pressed || up ? new[] { new Touch { phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : TouchPhase.Stationary, position = position } } : new Touch[0];
 		}
 
+		/// <summary>Host input: the fingers on the screen for the next frame.</summary>
+		public static void SimulateTouches(params Touch[] fingers) { touches = fingers; }
+
 		/// <summary>Host input: a key pressed on the next frame.</summary>
 		public static void SimulateKey(string name) { keysDown.Add(name.ToLowerInvariant()); }
 
