@@ -109,7 +109,6 @@ public class EquipMainPanel : MonoBehaviour {
 					GameManager.Instance.NotifyModal(false);
 					UpgradeStructure forge = FindObjectOfType<UpgradeStructure>();
 					GameManager.Instance.MetaHud.EnableUpgradeButton(forge.gameObject, forge.structName);
-					GameManager.Instance.SaveUtil.SaveData();
 					NGUITools.Destroy(this.gameObject);
 				}
 			};

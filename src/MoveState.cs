@@ -126,7 +126,9 @@ public class MoveState : CharacterState
 			//Update tile when in targetTile
 			if (!canUpdate && InTile()) {
 				canUpdate = true;
-				digger.CurrentTile.ResolveTrap(digger);
+				// After a hop the target is already the current tile; its trap is resolved on arrival.
+				if (digger.CurrentTile != targetTile)
+					digger.CurrentTile.ResolveTrap(digger);
 			}
 
 			if (canUpdate)

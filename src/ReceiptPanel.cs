@@ -48,10 +48,13 @@ public class ReceiptPanel : MonoBehaviour {
 					GameManager.Instance.SfxManager.Play("ButtonPress");
 				}
 				else {
-					// Releases the input mode and modal flag taken by the sell button.
+					// Releases the input mode and modal flag taken by the sell button, and shows
+					// Home's buttons again.
 					StrataHUDManager.GUI_INPUT_MODE = false;
 					GameManager.Instance.NotifyModal(false);
-					GameManager.Instance.SaveUtil.SaveData();
+					GameObject home = GameObject.FindGameObjectWithTag("Home");
+					GameManager.Instance.MetaHud.EnableSellButton(home);
+					GameManager.Instance.MetaHud.EnableRestoreButtons(home);
 					gameObject.SetActive(false);
 				}
 			};

@@ -717,13 +717,16 @@ public class SaveManager {
 
 		writer.WriteStartElement ("Equipped");
 		// Upgrades still in progress are finished before saving: the slot is equipped at the next
-		// level, or at level 0 if it has none yet. Saving therefore changes live equipment state.
-		foreach (KeyValuePair<EquipmentSlot, float> kv in equipment.upgradeTimers) {
+		// level, or at level 0 if it has none yet, its bonus is given and its timer ends. Saving
+		// therefore changes live equipment state.
+		foreach (KeyValuePair<EquipmentSlot, float> kv in new List<KeyValuePair<EquipmentSlot, float>> (equipment.upgradeTimers)) {
 			if (equipment.PollUpgrade (kv.Key) < 1) {
 				if (equipment.levels.ContainsKey (kv.Key))
 					equipment.EquipByLevel (kv.Key, equipment.levels [kv.Key] + 1);
 				else
 					equipment.EquipByLevel (kv.Key, 0);
+				equipment.ResolveEquipment (kv.Key);
+				equipment.upgradeTimers.Remove (kv.Key);
 			}
 		}
 
@@ -802,12 +805,13 @@ public class SaveManager {
 
 		// Pending trap upgrades are completed before writing, with one trap each, as in
 		// SaveEquipment.
-		foreach (KeyValuePair<EquipmentSlot, float> kv in traps.upgradeTimers) {
+		foreach (KeyValuePair<EquipmentSlot, float> kv in new List<KeyValuePair<EquipmentSlot, float>> (traps.upgradeTimers)) {
 			if (traps.PollUpgrade (kv.Key) < 1) {
 				if (traps.levels.ContainsKey (kv.Key))
 					traps.EquipByLevel (kv.Key, traps.levels [kv.Key] + 1, 1);
 				else
 					traps.EquipByLevel (kv.Key, 0, 1);
+				traps.upgradeTimers.Remove (kv.Key);
 			}
 		}
 
@@ -1031,6 +1035,7 @@ public class SaveManager {
             writer.WriteAttributeString("ProgressString", reward.progress);
             writer.WriteAttributeString("ProgressMessage", reward.progressMessage);
             writer.WriteAttributeString("Resolved", reward.resolved.ToString());
+            writer.WriteAttributeString("Save", reward.save.ToString());
             writer.WriteAttributeString("Num", reward.rewards.Count.ToString());
             foreach (TreasureCommand command in reward.rewards)
             {
@@ -1086,6 +1091,7 @@ public class SaveManager {
                 reward.progress = subReader.GetAttribute("ProgressString");
                 reward.progressMessage = subReader.GetAttribute("ProgressMessage");
                 reward.resolved = bool.Parse(subReader.GetAttribute("Resolved"));
+                reward.save = bool.Parse(subReader.GetAttribute("Save"));
                 int rewardNum = int.Parse(subReader.GetAttribute("Num"));
 
                 reward.rewards = new List<TreasureCommand>();

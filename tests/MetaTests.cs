@@ -65,21 +65,27 @@ public class MetaTests
 		TestGame t = AtTheForge(40);
 		Assert.True(t.Game.Paused);
 
-		t.Run("press Upgrade0", "press Upgrade5");
-		Assert.Equal(10, t.Digger.Inventory.GetItemNum("Coins"));
-		Assert.Equal(1, t.Digger.DigPower);
+		t.Run("press Upgrade5");
+		Assert.Equal(20, t.Digger.Inventory.GetItemNum("Coins"));
 		t.Run("wait 2.5");
-		Assert.Equal(2, t.Digger.DigPower);
-		Assert.Equal("Shovel", t.Digger.Equipment.EquipmentList[EquipmentSlot.DIGGING_TOOL]);
 		Assert.Equal(3, t.Digger.Traps.GetItemNum("Land Mine"));
 
-		t.Run("press Close");
+		t.Run("press Upgrade0", "press Close");
+		Assert.Equal(10, t.Digger.Inventory.GetItemNum("Coins"));
+		Assert.Equal(1, t.Digger.DigPower);
 		Assert.Null(Object.FindObjectOfType<EquipMainPanel>());
 		Assert.False(t.Game.Paused);
 		Assert.True(t.Game.MetaHud.upgradeButton.activeSelf);
 
-		// With the upgrade step done, the forge's tutorial sends the digger back to the head.
-		t.Run("tap 0 20", "wait 4", "tap 0 21", "wait 2", "tap 0 13", "wait 6", "press Talk");
+		// Walking away saves, which finishes the upgrade under way; it is not given again.
+		t.Run("tap 0 20", "wait 4");
+		Assert.Equal(2, t.Digger.DigPower);
+		Assert.Equal("Shovel", t.Digger.Equipment.EquipmentList[EquipmentSlot.DIGGING_TOOL]);
+
+		// With the upgrade step done, the forge's tutorial sends the digger back to the head, which
+		// still talks once Strata 4 has opened BonusStrata 1 too.
+		t.Game.Stages.UnlockStage("Strata 4", false);
+		t.Run("tap 0 21", "wait 2", "tap 0 13", "wait 6", "press Talk");
 		Assert.True(t.Game.tutorialHandler.IsDone(TutorialType.GATHER));
 		Assert.NotNull(Object.FindObjectOfType<DialoguePanel>());
 	}
@@ -118,6 +124,10 @@ public class MetaTests
 		t.Run("press Close");
 		Assert.Null(Object.FindObjectOfType<ReceiptPanel>());
 		Assert.False(t.Game.Paused);
+		// Home's buttons are back.
+		Assert.StartsWith("scene", t.Run("press RestoreHp"));
+		t.Run("press Sell");
+		Assert.NotNull(Object.FindObjectOfType<ReceiptPanel>());
 	}
 
 	[Fact]

@@ -31,16 +31,19 @@ public class MonsterTests
 	}
 
 	[Fact]
-	public void MonsterInATrenchClimbsOutToReachTheDigger()
+	public void MonsterInATrenchClimbsOutToReachTheDiggerAndItsLandingTrapStrikesOnce()
 	{
 		TestGame t = new TestGame();
-		t.Run("swipe 0 1 1 1 1 2 1 3", "wait 8", "tap 0 4", "wait 3", "tap 0 6", "wait 3");
+		t.Digger.Traps.EquipByLevel(EquipmentSlot.SPIKE, 0, 1);
+		// Spikes where the goblin lands from its hop.
+		t.Run("swipe 0 1 1 1 1 2 1 3", "wait 8", "tap 0 4", "wait 3", "press Item1", "wait 1.5", "tap 0 6", "wait 3");
 		Digger goblin = SpawnGoblin(t, 2, 1);
 
 		t.Run("wait 10");
 
 		Assert.Same(t.Tile(0, 5), goblin.CurrentTile);
 		Assert.IsType<AttackState>(goblin.CurrentState);
+		Assert.Equal(goblin.MaxHp - 10, goblin.Hp);
 	}
 
 	[Fact]

@@ -40,6 +40,9 @@ public class QuestTests
 		t.Run(QuestRoute);
 		t.Run("swipe 0 4 0 5", "wait 3", "tap 0 7", "wait 3", "press EnvironmentButton", "wait 6");
 		Assert.Equal(Scenes.META, Application.loadedLevelName);
+		// Quit while the goals report is open, and continue.
+		t.Run("quit");
+		t = new TestGame(Scenes.META, t.DataPath);
 		QuestCompletePanel panel = Object.FindObjectOfType<QuestCompletePanel>();
 		Assert.Equal("DiggerQuestCheck", panel.completionIcons[2].spriteName);
 
