@@ -393,7 +393,10 @@ public static class Scenes
 	private static void BuildMeta()
 	{
 		GameObject root = BuildStrata(MetaLayout, true, 3f, "Home");
-		root.GetComponent<Strata>().tutorial = true;
+		Strata strata = root.GetComponent<Strata>();
+		strata.tutorial = true;
+		// The digger arrives by the exit portal.
+		Set(strata, "startTile", strata.GetTile(0, 21));
 		GameObject home = Structure("Home", 2);
 		home.tag = "Home";
 		home.AddComponent<SellStructure>();

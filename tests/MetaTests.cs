@@ -5,6 +5,10 @@ using Xunit;
 /// <summary>The jobs of the hub level, played through the host's MetaLevel1 scene.</summary>
 public class MetaTests
 {
+	// The digger arrives at (0,21), by the exit portal; taps reach about eight tiles off.
+	private static readonly string[] ToRating = { "tap 0 13", "wait 6", "tap 0 10", "wait 3" };
+	private static readonly string[] ToHome = { "tap 0 13", "wait 6", "tap 0 5", "wait 5", "tap 0 2", "wait 3" };
+
 	[Fact]
 	public void HubBootsWithItsHudAndTheStructuresShowTheirButtonsToTheDigger()
 	{
@@ -13,8 +17,11 @@ public class MetaTests
 		Assert.Empty(Engine.Errors);
 		Assert.NotNull(t.Game.MetaHud);
 		Assert.Null(t.Game.StrataHud);
+		Assert.Same(t.Tile(0, 21), t.Digger.CurrentTile);
+		Assert.Equal("Forge.", t.Game.MetaHud.tutorialPrompt.label.text);
 
-		t.Run("tap 0 5", "wait 4", "tap 0 10", "wait 4", "press EnvironmentButton");
+		t.Run(ToRating);
+		t.Run("press EnvironmentButton");
 
 		ConfirmationBox box = Object.FindObjectOfType<ConfirmationBox>();
 		Assert.NotNull(box);
@@ -28,7 +35,8 @@ public class MetaTests
 		t.Digger.Inventory.AddItem("Star Ore", 2, false, null);
 		t.Digger.Inventory.AddItem("Fossil", 1, false, null);
 		// The stand's two buttons share a name, so the host presses this one by its label.
-		t.Run("tap 0 5", "wait 4", "tap 0 10", "wait 4", "press Convert", "press Convert0");
+		t.Run(ToRating);
+		t.Run("press Convert", "press Convert0");
 
 		Assert.Equal(1, t.Digger.Inventory.GetItemNum("Star Ore"));
 		Assert.Equal(2, t.Digger.Inventory.GetItemNum("Fossil"));
@@ -40,7 +48,7 @@ public class MetaTests
 	{
 		TestGame t = new TestGame(Scenes.META);
 
-		t.Run("tap 0 8", "wait 6", "tap 0 16", "wait 6", "tap 0 22", "wait 5", "press Portal");
+		t.Run("tap 0 22", "wait 3", "press Portal");
 		Assert.Contains(Object.FindObjectOfType<PortalPanel>().GetComponentsInChildren<UILabel>(), l => l.text == "Strata 2");
 		t.Run("press Confirm", "wait 5");
 
@@ -54,7 +62,7 @@ public class MetaTests
 	{
 		TestGame t = new TestGame(Scenes.META);
 		t.Digger.Inventory.AddCoins(coins);
-		t.Run("tap 0 8", "wait 6", "tap 0 16", "wait 6", "press Upgrade");
+		t.Run("tap 0 16", "wait 6", "press Upgrade");
 		Assert.NotNull(Object.FindObjectOfType<EquipMainPanel>());
 		return t;
 	}
@@ -111,7 +119,8 @@ public class MetaTests
 		t.Digger.Inventory.AddItem("Osirium", 1, false, null);
 		t.Digger.Inventory.AddItem("Amulet", 1, false, null);
 
-		t.Run("tap 0 2", "wait 3", "press Sell");
+		t.Run(ToHome);
+		t.Run("press Sell");
 
 		ReceiptPanel receipt = Object.FindObjectOfType<ReceiptPanel>();
 		Assert.Equal("Star Ore x2: 10\nOsirium x1: 15\n", receipt.itemsLabel.text);
@@ -135,8 +144,7 @@ public class MetaTests
 	{
 		TestGame t = new TestGame(Scenes.META);
 		t.Digger.Inventory.AddCoins(100);
-		// Walking past Home hides its buttons, and coming back shows them again.
-		t.Run("tap 0 5", "wait 4", "tap 0 2", "wait 3");
+		t.Run(ToHome);
 		t.Digger.Hp -= 30;
 		t.Digger.Durability -= 20;
 		t.Digger.LightStat.SetLightPercentage(0.5f);

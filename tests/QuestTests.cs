@@ -54,7 +54,7 @@ public class QuestTests
 		Assert.Equal("Unlock Strata: Strata 4", notice.text);
 
 		// The hub's exit portal leads back to the quest stage.
-		t.Run("tap 0 8", "wait 6", "tap 0 16", "wait 6", "tap 0 22", "wait 5", "press Portal", "press Confirm", "wait 5");
+		t.Run("tap 0 22", "wait 3", "press Portal", "press Confirm", "wait 5");
 		Assert.Equal(Scenes.QUEST_STAGE, Application.loadedLevelName);
 		t.Run("tap 0 2", "wait 2");
 		Assert.All(t.Game.CurrentStrata.Quests, q => Assert.True(q.IsResolved()));

@@ -68,7 +68,7 @@ public class SaveTests
 
 		TestGame t = new TestGame(Scenes.META);
 		t.Digger.Inventory.AddCoins(10);
-		t.Run("tap 0 8", "wait 6", "tap 0 16", "wait 6", "press Upgrade", "press Upgrade1", "wait 2.5", "press Close");
+		t.Run("tap 0 16", "wait 6", "press Upgrade", "press Upgrade1", "wait 2.5", "press Close");
 		t.Run("tap 0 22", "wait 5", "press Portal", "press Confirm", "wait 5");
 
 		Assert.Equal(Scenes.QUEST_STAGE, Application.loadedLevelName);

@@ -210,13 +210,13 @@ public class StageTests
 		Assert.Equal(Scenes.META, Application.loadedLevelName);
 		Assert.Same(manager, GameManager.Instance);
 		Assert.NotNull(t.Game.MetaHud);
-		Assert.Same(t.Tile(0, 0), t.Digger.CurrentTile);
+		Assert.Same(t.Tile(0, 21), t.Digger.CurrentTile);
 
-		t.Run("tap 0 5", "wait 3", "quit");
+		t.Run("tap 0 19", "wait 3", "quit");
 		TestGame again = new TestGame(Scenes.STAGE, t.DataPath);
 
 		Assert.Equal(Scenes.META, Application.loadedLevelName);
-		Assert.Same(again.Tile(0, 5), again.Digger.CurrentTile);
+		Assert.Same(again.Tile(0, 19), again.Digger.CurrentTile);
 		Assert.Empty(Engine.Errors);
 	}
 
