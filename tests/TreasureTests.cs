@@ -43,6 +43,7 @@ public class TreasureTests
 		t.Run("tap 0 3", "wait 2", "tap 1 3", "wait 3");
 		Assert.Equal(20, t.Digger.DigPower);
 		Assert.NotNull(Object.FindObjectOfType<TimerLabel>());
+		Assert.NotNull(GameObject.Find("DiggerPromptIcon"));
 
 		// The monster shut in beside it drops a power-up where there is nothing to fly.
 		Digger monster = Object.FindObjectsOfType<Monster>().Select(m => m.GetComponent<Digger>()).First(d => d.CurrentTile == t.Tile(1, 4));
@@ -73,5 +74,6 @@ public class TreasureTests
 		t.Run("wait 5");
 		Assert.Equal(2, t.Digger.DigPower);
 		Assert.DoesNotContain(Object.FindObjectsOfType<DecoCloner>(), c => c.gameObject.activeInHierarchy);
+		Assert.Null(GameObject.Find("DiggerPromptIcon"));
 	}
 }
