@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Holoville.HOTween;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -211,7 +212,13 @@ public static class Scenes
 		opening.diggerDrill.SetActive(false);
 		opening.floatHead = Child(root, "FloatHead");
 		Animator(opening.floatHead, "Idle", "Talk");
-		opening.floatHead.AddComponent<DecoAnims>();
+		// The head bobs once it has floated into place.
+		DecoAnims headBob = opening.floatHead.AddComponent<DecoAnims>();
+		headBob.bobSpeed = 1f;
+		headBob.bobY = 0.05f;
+		headBob.bobEase = EaseType.EaseInOutSine;
+		headBob.bobLoopNum = -1;
+		headBob.bobLoop = LoopType.Yoyo;
 		opening.bolt = Child(opening.floatHead, "Bolt").AddComponent<tk2dSprite>();
 		opening.startedLabel = Child(root, "Started");
 		opening.startedLabel.AddComponent<UILabel>();
@@ -251,8 +258,9 @@ public static class Scenes
 		root.SetActive(true);
 	}
 
-	// The last Atlantis stage: the quest to find its Star Ore, and the portal that then leads to the
-	// ending, under drifting dots and shafts of light.
+	// The last Atlantis stage: the quest to find its Star Ore, with no reward since the ending
+	// destroys the manager that holds rewards, and the portal that then leads to the ending, under
+	// drifting dots and shafts of light.
 	private static void BuildBossStage()
 	{
 		string[] layout = new string[28];
@@ -261,7 +269,8 @@ public static class Scenes
 			layout[row] = new string('#', 20);
 		layout[27] = new string('=', 20);
 		GameObject root = BuildStrata(layout, false, 3f, "Cave");
-		FindQuest find = Quest<FindQuest>(root, "Add Inventory", "Coins", "100");
+		FindQuest find = Child(root, "FindQuest").AddComponent<FindQuest>();
+		find.treasures = new TreasureCommand[0];
 		find.itemNum = 1;
 		find.itemName = "Star Ore";
 		find.iconSprite = "Star Ore";
