@@ -377,14 +377,6 @@ public class GameManager : Singleton<GameManager>
 			pool.name = "MarkerPool";
 		}
 
-		// A pending scene load with save data leaves to load the saved scene and skips setup here.
-		if (loadScene && saveManager.HasSaveData()) {
-			loadScene = false;
-			saveManager.LoadSavedScene();
-			return;
-		}
-		loadScene = false;
-
 		// Coming from the title screen, setup is skipped once if the manager has already set this
 		// scene up; one made in the opening has not.
 		if (fromTitle) {
@@ -392,6 +384,14 @@ public class GameManager : Singleton<GameManager>
 			if (initialized)
 				return;
 		}
+
+		// A pending scene load with save data leaves to load the saved scene and skips setup here.
+		if (loadScene && saveManager.HasSaveData()) {
+			loadScene = false;
+			saveManager.LoadSavedScene();
+			return;
+		}
+		loadScene = false;
 
 		AchievementManager.PostStageProgress();
 		SetupScene();
