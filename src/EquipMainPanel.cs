@@ -71,8 +71,10 @@ public class EquipMainPanel : MonoBehaviour {
 
 			ItemData item = new ItemData();
 			item.slot = slot;
-			string text = GetLevel(slot) >= 0 && GameManager.Instance.InvFactory.GetItemByLevel(ref item, GetLevel(slot)) ?
-				GameManager.Instance.StrFactory.GetString(item.name + " - Name") : "-";
+			string text = "-";
+			if (GetLevel(slot) >= 0 && GameManager.Instance.InvFactory.GetItemByLevel(ref item, GetLevel(slot))) {
+				text = GameManager.Instance.StrFactory.GetString(item.name + " - Name");
+			}
 			ItemData next = new ItemData();
 			next.slot = slot;
 			if (GameManager.Instance.InvFactory.GetItemByLevel(ref next, GetLevel(slot) + 1)) {

@@ -290,7 +290,8 @@ public class GameManager : Singleton<GameManager>
 		// Kept as the manager's own, as the factory does not register itself in the opening or the
 		// ending, where a manager can be made.
 		stringsFactory = InstantiatePrefab("Strings",
-			(GameObject) Resources.Load(STRINGS_FACTORY_PREFAB), "StringsFactory").GetComponent<StringsFactory>();
+			(GameObject) Resources.Load(STRINGS_FACTORY_PREFAB), "StringsFactory")
+			.GetComponent<StringsFactory>();
 	}
 
 	public void CreateInvFactory()
@@ -599,7 +600,8 @@ public class GameManager : Singleton<GameManager>
 			}
 			sceneName = data.strataScene;
 			// A quest already resolved in the stored progress was paid on an earlier visit.
-			bool paid = questsProgress.ContainsKey(sceneName) && questsProgress[sceneName].Any(q => q.index == data.index && q.resolved);
+			bool paid = questsProgress.ContainsKey(sceneName) &&
+				questsProgress[sceneName].Any(q => q.index == data.index && q.resolved);
 			if(data.resolved && !paid)
 			{
 				foreach(TreasureCommand command in data.rewards)

@@ -126,7 +126,7 @@ public class MoveState : CharacterState
 			//Update tile when in targetTile
 			if (!canUpdate && InTile()) {
 				canUpdate = true;
-				// After a hop the target is already the current tile; its trap is resolved on arrival.
+				// A hop makes the target current early; its trap is resolved on arrival.
 				if (digger.CurrentTile != targetTile)
 					digger.CurrentTile.ResolveTrap(digger);
 			}

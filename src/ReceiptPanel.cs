@@ -26,7 +26,9 @@ public class ReceiptPanel : MonoBehaviour {
 		foreach (KeyValuePair<string, int> item in inventory.GetItemList().ToList()) {
 			ItemData data = new ItemData();
 			int price = factory.GetPrice(item.Key);
-			if (item.Key == "Coins" || item.Value == 0 || price == 0 || !factory.GetItemData(ref data, item.Key) || data.slot != EquipmentSlot.NONE)
+			if (item.Key == "Coins" || item.Value == 0 || price == 0)
+				continue;
+			if (!factory.GetItemData(ref data, item.Key) || data.slot != EquipmentSlot.NONE)
 				continue;
 
 			inventory.RemoveItemEntry(item.Key, item.Value);
