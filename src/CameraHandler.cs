@@ -223,8 +223,8 @@ public class CameraHandler : MonoBehaviour
         {
             return;
         }
-        // Input stays in GUI mode until the bounce ends. It is only cleared here when the strata
-        // has no quests; otherwise another path must clear it.
+        // Input stays in GUI mode until the bounce ends. It is only cleared here when no quest
+        // panel is shown; otherwise the panel clears it.
         StrataHUDManager.GUI_INPUT_MODE = true;
 
         if (strata.Quests != null && strata.Quests.Length > 0 && !strata.AllQuestsResolved())
@@ -239,7 +239,7 @@ public class CameraHandler : MonoBehaviour
             .UpdateType(UpdateType.TimeScaleIndependentUpdate)
             .OnComplete(() => 
             { 
-            if (strata.Quests == null || strata.Quests.Length <= 0) 
+            if (strata.Quests == null || strata.Quests.Length <= 0 || strata.AllQuestsResolved()) 
                             {
                                 gm.StrataHud.ShowMainPanel(); 
                                 StrataHUDManager.GUI_INPUT_MODE = false;
@@ -614,17 +614,13 @@ public class CameraHandler : MonoBehaviour
             returnMode = true;
             boundRef = null;
         
-			// Both positions are captured once, so the distance checks in the callbacks compare
-			// the values from the start of the tween, not live ones.
-			Vector2 charPos = digger._transform.position + offset;
-            Vector2 camPos = _transform.position;
-			
+			// The distance checks in the callbacks compare the live positions.
             followTween = HOTween.To(_transform, RETURN_SPEED,
                                      new TweenParms().Prop("position", digger._transform.position + offset)
                                                     .Ease(EaseType.Linear)
                                                     .OnUpdate(() =>
                                                     {
-                                                        if (Vector2.Distance(charPos, camPos) <= FOLLOW_TOLERANCE)
+                                                        if (Vector2.Distance(digger._transform.position + offset, _transform.position) <= FOLLOW_TOLERANCE)
                                                         {
                                                             PostFollowRoutine();
                                                             followTween.Kill();
@@ -635,7 +631,7 @@ public class CameraHandler : MonoBehaviour
                                                         // If still far away and the digger is not moving,
                                                         // the method runs again from the start. It only
                                                         // tweens while follow is false.
-                                                        if (Vector2.Distance(charPos, camPos) > FOLLOW_TOLERANCE && !(digger.CurrentState is MoveState))
+                                                        if (Vector2.Distance(digger._transform.position + offset, _transform.position) > FOLLOW_TOLERANCE && !(digger.CurrentState is MoveState))
                                                         {
                                                             FollowDigger();
                                                         }

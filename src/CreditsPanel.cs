@@ -141,7 +141,7 @@ public class CreditsPanel : MonoBehaviour {
 
 		soundLabel.text += "\"Aquatic sound of some bubble in a swimming pool (underwater recording)\"\n";
 		soundLabel.text += "by sounduser20\n";
-		soundLabel.text += "(http://www.freesound.org/people/sounduser19/)\n\n";
+		soundLabel.text += "(http://www.freesound.org/people/sounduser20/)\n\n";
 
 		soundLabel.text += "\"die_11.wav\" by sounduser21\n";
 		soundLabel.text += "(http://www.freesound.org/people/sounduser21/)\n\n";

@@ -52,9 +52,9 @@ public class FindQuest : GameQuest
             if(itemName == (string)ht["itemName"])
                 count--;
             
-            // This is an exact check, so a count driven below zero by CheckQuestItem or a loaded
-            // value never completes.
-            if(count == 0)
+            // A count already driven to zero or below by CheckQuestItem or a loaded value completes
+            // too.
+            if(count <= 0)
                 ResolveQuest(true); // Complete quest
         }
     }

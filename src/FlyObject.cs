@@ -22,8 +22,9 @@ public class FlyObject : MonoBehaviour
     /// </param>
     public void Init(Hashtable ht, float duration, VoidDelegate postRoutine, bool destroyAfter = true)
     {
-        // All options come from the hashtable keys; missing keys add nothing to the tween.
-        TweenParms tp = new TweenParms();
+        // All options come from the hashtable keys; missing keys add nothing to the tween, and the
+        // ease is EaseInBack unless curveMove gives one.
+        TweenParms tp = new TweenParms().Ease(EaseType.EaseInBack);
 
 
         if (ht.ContainsKey("flyPos"))
@@ -38,15 +39,12 @@ public class FlyObject : MonoBehaviour
         }
         if(ht.ContainsKey("curveMove"))
         {
-            // This ease is always overwritten by the EaseInBack set below, so curveMove has no
-            // effect.
             tp.Ease((EaseType)ht["curveMove"]);
         }
 
         HOTween.To(transform,
                 duration,
-                tp.Ease(EaseType.EaseInBack)
-                .OnComplete(() =>
+                tp.OnComplete(() =>
                                 {
                                     if (postRoutine != null)
                                         postRoutine();

@@ -561,24 +561,25 @@ public class GameManager : Singleton<GameManager>
 
 	public void UpdateRewardProgress(GameQuest quest)
 	{
-		// Rewards are reached by list position, which matches quest.index only when every index
-		// from 0 has a reward.
-		if(rewards == null || rewards.Count <= quest.index)
+		// Rewards are reached by their quest index, as a quest may have none.
+		int i = (rewards == null) ? -1 : rewards.FindIndex(d => d.index == quest.index);
+		if(i < 0)
 			return;
-		QuestData data = rewards[quest.index];
+		QuestData data = rewards[i];
 		data.progress = quest.GetProgressString();
 		data.progressMessage = quest.GetProgressMessage();
-		rewards[quest.index] = data;
+		rewards[i] = data;
 	}
 
 	public void ValidateReward(int index)
 	{
-		if(rewards == null || rewards.Count <= index)
+		int i = (rewards == null) ? -1 : rewards.FindIndex(d => d.index == index);
+		if(i < 0)
 			return;
-		QuestData data = rewards[index];
+		QuestData data = rewards[i];
 		data.resolved = true;
 		data.save = true;
-		rewards[index] = data;
+		rewards[i] = data;
 	}
 
 	public void ClearRewards()

@@ -59,7 +59,7 @@ public class InventoryHandler
 			else
 				Debug.Log("Insufficient number of item: " + item);
 
-			if(item == "Coins")
+			if(metaHud && item == "Coins")
 				metaHud.UpdateCoinValue(items[item]);
 		}
 	}

@@ -299,32 +299,36 @@ public class MetaHUDManager :  MonoBehaviour
 	
 	/// <summary>
 	/// Restores the stat chosen by index to full and charges the difference in coins, e.g. hp 70 of
-	/// 100 costs 30. The charge is taken even when the coin balance was not checked first.
+	/// 100 costs 30. Without the coins to cover it nothing is restored.
 	/// </summary>
 	private void ResolveRestoreCost(Digger digger, int count)
 	{
 		int cost = 0;
+		int coins = digger.Inventory.GetItemNum("Coins");
 		
 		if (count == 0)
 		{
 			cost = digger.MaxHp - digger.Hp;
-			digger.Hp = digger.MaxHp;
+			if (cost <= coins)
+				digger.Hp = digger.MaxHp;
 		}
 		else if (count == 1)
 		{
 			cost = digger.MaxDurability - digger.Durability;
-			digger.Durability = digger.MaxDurability;
+			if (cost <= coins)
+				digger.Durability = digger.MaxDurability;
 		}
 		else if (count == 2)
 		{
 			cost = Mathf.FloorToInt((1f-digger.LightStat.GetLightPercentage())*100f);
 			
-			digger.LightStat.RestoreLight(100f);
+			if (cost <= coins)
+				digger.LightStat.RestoreLight(100f);
 		}
 		
 		//subtract coins
 		digger.Inventory.UseItem("Coins", cost);
-		if (cost > 0){
+		if (cost > 0 && cost <= coins){
 			Singleton<GameManager>.Instance.SfxManager.Play("ItemPurchase");
 		}
 	}

@@ -56,7 +56,8 @@ public class PromptFader : MonoBehaviour {
 	}
 
 	public void CheckInput() {
-		if(canInput == false) {
+		// A press taken in the window is still let go after it closes.
+		if(canInput == false && !tapped) {
 			return;
 		}
 
@@ -77,8 +78,9 @@ public class PromptFader : MonoBehaviour {
 			KillTweens();
 			FadeOutLabel(1f);
 			FadeOutBg(1f);
-			// FadeOutAvatar has no null check, unlike the fade-ins.
-			FadeOutAvatar(1f);
+			if(avatar != null) {
+				FadeOutAvatar(1f);
+			}
 
 			StrataHUDManager.GUI_INPUT_MODE = false;
 		}

@@ -50,25 +50,24 @@ public class QuestCompletePanel : MonoBehaviour {
 				// SingleOrDefault throws if two entries share an index.
 				QuestData q = questsProgress[current.strataScene].SingleOrDefault(d => d.index == current.index);
 				if (q != null && q.resolved) {
-					// A quest already resolved in saved progress is skipped, but its slot i stays
-					// unfilled while renewAt does not count it. With a skip, the shown rows and
-					// the hidden range do not line up.
+					// A quest already resolved in saved progress is skipped, and the next quest
+					// takes its slot.
 					continue;
 				}
 			}
 			
-			missionLabels[i].text = current.message;
-			missionIcons[i].spriteName = 
+			missionLabels[renewAt].text = current.message;
+			missionIcons[renewAt].spriteName = 
 				Singleton<GameManager>.Instance.IconManager.GetSprite(current.iconSprite);
-			completionIcons[i].spriteName = current.resolved ? "DiggerQuestCheck" : "DiggerQuestX";
-			progressLabels[i].text = current.progressMessage;
-			rewardLabels[i].text = Singleton<GameManager>.Instance.StrFactory.GetString("UI_REWARD");
+			completionIcons[renewAt].spriteName = current.resolved ? "DiggerQuestCheck" : "DiggerQuestX";
+			progressLabels[renewAt].text = current.progressMessage;
+			rewardLabels[renewAt].text = Singleton<GameManager>.Instance.StrFactory.GetString("UI_REWARD");
 			for (int j = 0; j < current.rewards.Count; j++) {
 				if ( j == 0 ) {
 					// For example, two rewards give "Reward A, B".
-					rewardLabels[i].text += " "+current.rewards[j].GetMessage();
+					rewardLabels[renewAt].text += " "+current.rewards[j].GetMessage();
 				} else {
-					rewardLabels[i].text += ", "+current.rewards[j].GetMessage();
+					rewardLabels[renewAt].text += ", "+current.rewards[j].GetMessage();
 				}
 			}
 			

@@ -54,11 +54,10 @@ public class QuestPanel : MonoBehaviour {
 	}
 	
 	public void ResolveEntries(GameQuest[] quests) {
-		// With null quests the foreach below throws after the template is destroyed.
 		if(quests == null || quests.Length == 0) {
 			NGUITools.Destroy(entryObj);
 		}
-		foreach(GameQuest current in quests) {
+		foreach(GameQuest current in quests ?? new GameQuest[0]) {
 			// The first quest reuses the template entry, and later ones are cloned from it, so the
 			// template must stay active.
 			if(firstEntry) {

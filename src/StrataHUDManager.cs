@@ -285,7 +285,7 @@ public class StrataHUDManager : MonoBehaviour {
 		UIEventListener listener = UIEventListener.Get(followButton);
 		if (listener)
 		{
-			listener.onPress += delegate(GameObject obj, bool pressed) {
+			listener.onPress = delegate(GameObject obj, bool pressed) {
 				if (pressed)
 				{
 					GUI_INPUT_MODE = true;
@@ -309,7 +309,7 @@ public class StrataHUDManager : MonoBehaviour {
 		UIEventListener listener = UIEventListener.Get(zoomOutButton);
 		if (listener)
 		{
-			listener.onPress += delegate(GameObject obj, bool pressed) {
+			listener.onPress = delegate(GameObject obj, bool pressed) {
 				// Each press changes the orthographic half-height by 0.5 with no limit here, e.g.
 				// 5 becomes 5.5.
 				if (pressed)
@@ -321,7 +321,7 @@ public class StrataHUDManager : MonoBehaviour {
 		listener = UIEventListener.Get(zoomInButton);
 		if (listener)
 		{
-			listener.onPress += delegate(GameObject obj, bool pressed) {
+			listener.onPress = delegate(GameObject obj, bool pressed) {
 				if (pressed)
 					Camera.main.orthographicSize -= 0.5f;
 			};
@@ -333,7 +333,7 @@ public class StrataHUDManager : MonoBehaviour {
 		UIEventListener listener = UIEventListener.Get(pauseButton);
 		if (listener)
 		{
-			listener.onPress += delegate(GameObject obj, bool pressed) {
+			listener.onPress = delegate(GameObject obj, bool pressed) {
 				if (pressed)
 				{
 					GUI_INPUT_MODE = true;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Completes when both the furthest row and the furthest column reached lie exactly rowNum and
+/// Completes when both the furthest row and the furthest column reached lie at least rowNum and
 /// colNum past the shared static start.
 /// </summary>
 public class TravelQuest : GameQuest 
@@ -50,15 +50,14 @@ public class TravelQuest : GameQuest
                 // Keeps only the maximum row seen. The "row" and "col" entries are required and
                 // must be boxed ints.
                 rowTraveled = ((int)ht["row"] > rowTraveled)? (int)ht["row"] : rowTraveled;
-                // This is an exact match, so jumping past the target in a single update never sets
-                // rowReached.
-                rowReached = (rowTraveled - startRow == rowNum);
+                // Jumping past the target in a single update also sets rowReached.
+                rowReached = (rowTraveled - startRow >= rowNum);
             }
             
             if(!colReached)
             {
                 colTraveled = ((int)ht["col"] > colTraveled)? (int)ht["col"] : colTraveled;
-                colReached = (colTraveled - startCol == colNum);
+                colReached = (colTraveled - startCol >= colNum);
             }
             
             if(rowReached && colReached)
@@ -107,10 +106,10 @@ public class TravelQuest : GameQuest
     
     public override float GetProgress()
     {
-        // Uses the traveled row and column values, not the distance from the start, so the figure
-        // can pass 100. The result is truncated to two decimals, for example 12.3456 becomes
+        // Uses the distance travelled from the start, so the figure can pass 100 when the digger
+        // goes further. The result is truncated to two decimals, for example 12.3456 becomes
         // 12.34.
-        float percent = ((float)(rowTraveled * colTraveled)/(float)(rowNum * colNum)) * 100f;
+        float percent = ((float)((rowTraveled - startRow) * (colTraveled - startCol))/(float)(rowNum * colNum)) * 100f;
         float progress = (int)(percent * 100f)/100f;
         return progress;
     }

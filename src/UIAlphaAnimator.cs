@@ -47,6 +47,9 @@ public class UIAlphaAnimator : MonoBehaviour
         
         // Animate is a no-op until Start has cached the sprite.
         if (sprite == null) return;
+        // A pulse still running is stopped and the new one starts from rest.
+        if (tweener != null) tweener.Kill();
+        sprite.color = endColor;
 
         // Two yoyo loops give one fade-out and one fade-in, about 2 × duration in total (2.0 at
         // the default). The update type is time-scale independent, so it still runs while the game

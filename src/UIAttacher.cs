@@ -23,14 +23,15 @@ public class UIAttacher : MonoBehaviour {
     {
         _transform = this.transform;
         offset = Vector2.zero;
+        if (targetObj != null)
+            targetTransform = targetObj.transform;
     }
 
     public GameObject TargetObj
     {
         set
         {
-            // targetTransform is cached only by this setter. A target assigned only in the
-            // inspector leaves it null, and LateUpdate would then fail.
+            // targetTransform is cached here, or in Awake for a target assigned in the inspector.
             targetObj = value;
             this.targetTransform = targetObj.transform;
         }

@@ -18,6 +18,8 @@ public class UIBlinker : MonoBehaviour
 		visible = true;
 		sprite = GetComponent<UISprite>();
 		// Each enable starts visible with a fresh interval.
+		Color c = sprite.color;
+		sprite.color = new Color(c.r, c.g, c.b, 1);
 		prevTime = Time.realtimeSinceStartup;
 		started = true;
 	}

@@ -155,5 +155,12 @@ public class MetaTests
 		Assert.Equal(t.Digger.MaxDurability, t.Digger.Durability);
 		Assert.Equal(1f, t.Digger.LightStat.GetLightPercentage());
 		Assert.Equal(100 - 30 - 20 - 50, t.Digger.Inventory.GetItemNum("Coins"));
+
+		// Without the coins to cover it, nothing is restored.
+		t.Digger.Inventory.AddCoins(10);
+		t.Digger.Hp -= 30;
+		t.Run("press RestoreHp");
+		Assert.Equal(t.Digger.MaxHp - 30, t.Digger.Hp);
+		Assert.Equal(10, t.Digger.Inventory.GetItemNum("Coins"));
 	}
 }

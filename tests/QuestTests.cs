@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -66,5 +68,66 @@ public class QuestTests
 		t.Run("tap 0 7", "wait 4", "press EnvironmentButton", "wait 6", "press Close", "wait 1");
 		Assert.Equal(Scenes.META, Application.loadedLevelName);
 		Assert.Equal(20, t.Digger.Inventory.GetItemNum("Coins"));
+	}
+
+	[Fact]
+	public void AQuestCompletesPastItsGoalAndOnlyItsOwnRewardIsMarked()
+	{
+		TestGame t = new TestGame(Scenes.QUEST_STAGE);
+		t.Run("wait 1", "tap 0 2", "wait 2");
+		GameQuest[] quests = t.Game.CurrentStrata.Quests;
+		// The first quest has no reward; the others keep theirs.
+		t.Game.Rewards.RemoveAt(0);
+
+		// A count already taken down to zero completes on the next find.
+		((FindQuest)quests[0]).CheckQuestItem("Star Ore");
+		t.Run("tap 0 3", "wait 2", "tap 0 4", "wait 3");
+		Assert.True(quests[0].IsResolved());
+		Assert.False(t.Game.Rewards.Single(d => d.index == 1).resolved);
+
+		// A fall past the target row, as the digger's tile jumps to where it lands.
+		t.Game.CurrentStrata.ResolveQuests(QuestType.TRAVEL_QUEST, new Hashtable { { "row", 3 }, { "col", 3 } });
+		Assert.True(quests[2].IsResolved());
+		Assert.True(t.Game.Rewards.Single(d => d.index == 2).resolved);
+	}
+
+	[Fact]
+	public void ThePauseMenuListsEachQuestsRewardsAndAStageWithoutQuestsPauses()
+	{
+		TestGame t = new TestGame(Scenes.QUEST_STAGE);
+		t.Run("wait 1", "tap 0 2", "wait 2");
+		GameQuest[] quests = t.Game.CurrentStrata.Quests;
+		quests[0].treasures = new TreasureCommand[0];
+		quests[2].treasures = new[] {
+			TreasureCommandResolver.GetCommand("Add Inventory", new[] { "Coins", "5" }),
+			TreasureCommandResolver.GetCommand("Unlock Strata", new[] { "Strata 4" }) };
+
+		t.Run("press Pause");
+		UILabel[] rewards = Object.FindObjectsOfType<QuestEntry>().Select(e => e.rewardsLabel).ToArray();
+		Assert.Equal(3, rewards.Length);
+		Assert.Equal(2, rewards.Count(r => r.gameObject.activeSelf));
+		Assert.Contains(rewards, r => r.text.EndsWith(", " + quests[2].treasures[1].GetMessage()));
+
+		t = new TestGame();
+		typeof(Strata).GetField("quests", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(t.Game.CurrentStrata, null);
+		t.Run("press Pause");
+		Assert.True(t.Game.Paused);
+	}
+
+	[Fact]
+	public void TheGoalsReportOfALaterVisitFillsItsSlotsFromTheTopWithTheQuestsNotYetPaid()
+	{
+		TestGame t = new TestGame(Scenes.QUEST_STAGE);
+		t.Run("wait 1", "tap 0 2", "wait 2", "tap 0 3", "wait 2", "tap 0 4", "wait 3");
+		t.Run("swipe 0 4 0 5", "wait 3", "tap 0 7", "wait 3", "press EnvironmentButton", "wait 6", "press Close", "wait 1");
+		t.Run("tap 0 22", "wait 3", "press Portal", "press Confirm", "wait 5", "tap 0 2", "wait 2");
+		t.Run(QuestRoute.Skip(2).ToArray());
+		t.Run("swipe 0 4 0 5", "wait 3", "tap 0 7", "wait 3", "press EnvironmentButton", "wait 6");
+
+		QuestCompletePanel panel = Object.FindObjectOfType<QuestCompletePanel>();
+		Assert.Equal(t.Game.Rewards[1].message, panel.missionLabels[0].text);
+		Assert.Equal(t.Game.Rewards[2].message, panel.missionLabels[1].text);
+		Assert.True(panel.rewardWidgets[1].gameObject.activeSelf);
+		Assert.False(panel.rewardWidgets[2].gameObject.activeSelf);
 	}
 }
