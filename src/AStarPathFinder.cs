@@ -30,15 +30,15 @@ public class ASPD {
 
 public class AStarPathFinder  {
 	/// <summary>
-	/// Read once when the class is first used, from the digger current at that moment, not from the
-	/// digger passed to FindPath.
+	/// Taken from the digger passed to FindPath at each call.
 	/// </summary>
-	private static int digPower = Singleton<GameManager>.Instance.CurrentDigger.DigPower;
+	private static int digPower;
 	/// <summary>
 	/// On success, appends tiles from just after start through end to path, in order, and marks
 	/// them when mark is set. Returns false when end is unreachable within the limit.
 	/// </summary>
 	public static bool FindPath(Digger digger, ArrayList path, StrataTile start, StrataTile end, int limit = 10, bool mark = true) {
+		digPower = digger.DigPower;
 		ArrayList open = new ArrayList();
 		ArrayList closed = new ArrayList();
 		bool foundPath = false;

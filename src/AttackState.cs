@@ -133,7 +133,7 @@ public class AttackState: CharacterState {
 	public override void SetNextState(CharacterState nextState) {
 		
 		// DIRTY FIX: KEEP ATTACKING FOREVER
-		if(this.nextState is AttackState) {
+		if(nextState is AttackState) {
 			this.nextState = null;
 		}
 		else {

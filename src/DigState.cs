@@ -101,8 +101,9 @@ public class DigState: CharacterState {
 		// hit.
 		targetTile.ApplyDamage(digger.DigPower, digger.MoveDirection);
 		
-		// An interruption flagged in the last cycle takes effect only after that hit.
-		if(changeState) {
+		// An interruption flagged in the last cycle takes effect only after that hit, unless the
+		// hit broke the tile.
+		if(changeState && targetTile.TilePower > 0) {
 			Interrupt();
 			return;
 		}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 using Holoville.HOTween;
 using PathologicalGames;
 
@@ -192,7 +193,7 @@ public class FallEffect : TileEffect
             targetTile.Effect = fall;
 
 			// Moves children such as decorations and light objects onto the tile they landed on.
-			foreach (Transform child in transform)
+			foreach (Transform child in transform.Cast<Transform>().ToArray())
 			{
                 child.parent = targetTile.transform;
 			}

@@ -114,7 +114,7 @@ public class JumpState : CharacterState
 
 					//Fail marking goal ONLY if it never fails twice in the same direction
 					if (digger.MonsterAttr == null) {
-						if (goalFailed && digger.GoalTile == prevGoalTile == digger.GoalTile) {
+						if (goalFailed && digger.GoalTile == prevGoalTile) {
 							digger.GoalTile = null;
 							prevGoalTile = null;
 							goalFailed = false;

@@ -307,7 +307,7 @@ public class LightSource : MonoBehaviour
             // Spending a light sets the whole scene's ambient light to black, not only this
             // light's area.
             RenderSettings.ambientLight = Color.black;
-            Destroy(gameObject);
+            DestroyLight();
         }
 
         if (angle != spotAngle)

@@ -164,12 +164,12 @@ public class Monster : MonoBehaviour
 
 				// A target on the same row, ahead in the facing direction or on the same column,
 				// is seen from HIGH_DETECT_RANGE steps; otherwise only from LOW_DETECT_RANGE.
-				bool inSameLine = (digger.CurrentTile.Row == target.CurrentTile.Row) && 
+				bool inSameLine = ((digger.CurrentTile.Row == target.CurrentTile.Row) && 
 					(
 						(digger.GetHorizontalDirection() == TileDirection.TILE_WEST && digger.CurrentTile.Col > target.CurrentTile.Col)
 						|| (digger.GetHorizontalDirection() == TileDirection.TILE_EAST && digger.CurrentTile.Col < target.CurrentTile.Col)
-						|| (digger.CurrentTile.Col == target.CurrentTile.Col)
-					);
+					))
+					|| (digger.CurrentTile.Col == target.CurrentTile.Col);
 
 				int detectRange = Constants.LOW_DETECT_RANGE;
 				if (inSameLine) detectRange = Constants.HIGH_DETECT_RANGE;
@@ -498,7 +498,7 @@ public class Monster : MonoBehaviour
 		float randHeight = topLeft.y + Random.Range(0f, 0.075f);
 
 		// The sound rises from the trailing edge and drifts backward; with no horizontal direction
-		// it stays unmoved and is never returned to the pool.
+		// it stays unmoved and goes back to the pool after the same time.
 		if(digger.GetHorizontalDirection() == TileDirection.TILE_EAST)
 		{
 			soundObj.transform.position = new Vector3(randTopLeftX, randHeight, _transform.position.z - (0.1f) );
@@ -524,6 +524,10 @@ public class Monster : MonoBehaviour
 					Singleton<GameManager>.Instance.DestroyInstance("Markers", soundObj);
 				})
 			);
+		}
+		else
+		{
+			Singleton<GameManager>.Instance.DestroyInstance("Markers", soundObj, motionTime);
 		}
 
 		tk2dSprite soundObjSprite = soundObj.GetComponent<tk2dSprite>();

@@ -888,9 +888,9 @@ public class Strata : MonoBehaviour
 				if (decoHandler && decoHandler.RefTile == tilePrefab.GetComponent<StrataTile>())
 				{
 					GameObject decoPiece = Instantiate(decoHandler.gameObject, 
-					                                   tiles[i][j].GetWorldPos(), 
+					                                   GetTile(i, j).GetWorldPos(), 
 					                                   Quaternion.identity) as GameObject;
-					decoPiece.GetComponent<StrataDecoHandler>().RefTile = tiles[i][j];
+					decoPiece.GetComponent<StrataDecoHandler>().RefTile = GetTile(i, j);
 				}
 			} 
 		}

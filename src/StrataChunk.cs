@@ -52,6 +52,10 @@ public class StrataChunk : MonoBehaviour
 	{
 		// Any earlier contents get discarded. Every cell starts as defaultTile, laid out from the
 		// local origin with the same depth scheme the grid uses.
+		if (tilesSingle != null)
+			foreach (GameObject oldTile in tilesSingle)
+				if (oldTile != null)
+					DestroyImmediate(oldTile);
 		tilesSingle = new GameObject[rowNum * colNum];
 		
 		for (int i = 0; i < rowNum; i++)
@@ -68,6 +72,7 @@ public class StrataChunk : MonoBehaviour
 				Vector3 position = new Vector3(positionX, positionY, positionZ);
 				GameObject newTile = Instantiate(defaultTile, position, Quaternion.identity) as GameObject;
 				newTile.transform.parent = this.transform;
+				newTile.transform.localPosition = position;
 				newTile.name = "ChunkTile_" + i.ToString() + "_" + j.ToString();
 				StrataTile newStrataTile = newTile.GetComponent<StrataTile>();
 				newStrataTile.Row = i;

@@ -26,7 +26,14 @@ public class StrataDecoHandler : MonoBehaviour {
 
 				// double checking is needed, because it should correspond between lists
 				if (!decorations.Contains(t)) {
-					AddDecoration(t);
+					// A sprite that already has its StrataDeco is listed with it, not given a second.
+					StrataDeco own = t.GetComponent<StrataDeco>();
+					if (own == null) {
+						AddDecoration(t);
+					} else {
+						decorations.Add(t);
+						decoProperties.Add(own);
+					}
 				}
 				int i = decorations.IndexOf(t);
 
@@ -86,7 +93,7 @@ public class StrataDecoHandler : MonoBehaviour {
 
 	public void DestroyDecorations() {
 		foreach (StrataDeco t in decoProperties) {
-			if (t.destructible) {
+			if (t && t.destructible) {
 				t.DestroyDeco();
 			}
 		}
@@ -94,7 +101,7 @@ public class StrataDecoHandler : MonoBehaviour {
 
 	public void ReviveDecorations() {
 		foreach (StrataDeco t in decoProperties) {
-			if (t.destroyed) {
+			if (t && t.destroyed) {
 				t.ReviveDeco();
 			}
 		}

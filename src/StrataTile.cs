@@ -598,7 +598,7 @@ public class StrataTile : MonoBehaviour {
 
   public void UpdateDecoLighting(tk2dSprite sprite, float lightPercentage) {
     if (decoHandler) {
-      decoHandler.ApplyColorProperties(this.sprite, this.lightPercentage);
+      decoHandler.ApplyColorProperties(sprite, lightPercentage);
     } else if (decos != null) {
       foreach (StrataDeco deco in decos) {
         if (deco.adaptGradient) {

@@ -101,6 +101,7 @@ public class TileBoulder : MonoBehaviour {
         Singleton<GameManager>.Instance.SfxManager.Play("TileLand",1.0f);
         if (hp <= 0) {
             move = false;
+            Singleton<GameManager>.Instance.AmbientManager.Stop(this.gameObject.GetInstanceID());
             Destroy(gameObject);
         }
     }
@@ -175,6 +176,7 @@ public class TileBoulder : MonoBehaviour {
                             Slam();
                             ChangeToTile();
                             Singleton<GameManager>.Instance.SfxManager.Play("TileLand",1.0f);
+                            Singleton<GameManager>.Instance.AmbientManager.Stop(this.gameObject.GetInstanceID());
                             Destroy(gameObject);
                         }
                     }
@@ -235,7 +237,7 @@ public class TileBoulder : MonoBehaviour {
         tk2dSprite slamSprite = slamObj.GetComponent<tk2dSprite>();
         slamSprite.color = Color.white;
         slamObj.transform.localEulerAngles = Vector3.zero;
-        HOTween.To(slamObj.GetComponent<tk2dSprite>(), 1.75f, new TweenParms().Prop("color", Color.clear));
+        HOTween.To(slamObj.GetComponent<tk2dSprite>(), 1.75f, new TweenParms().Prop("color", Color.clear).OnComplete(()=> Singleton<GameManager>.Instance.DestroyInstance("Markers",slamObj)));
         // Position tween is relative, so the marker drifts up 0.575 from where it spawned.
         HOTween.To(slamObj.transform, 0.625f, new TweenParms().Prop("localPosition", target, true).Prop("localEulerAngles", rotation));
     }

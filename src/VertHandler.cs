@@ -16,6 +16,8 @@ public class VertHandler : MonoBehaviour
 	{
 		mesh = GetComponent<MeshFilter>().sharedMesh;
 		verts = mesh.vertices;
+		handles = new GameObject[verts.Length];
+		int index = 0;
 		
 		// One handle per vertex, in vertex order; Update matches handles to vertices by index.
 		foreach(Vector3 vert in verts)
@@ -26,6 +28,7 @@ public class VertHandler : MonoBehaviour
 			handle.transform.parent = transform;
 			// The "Handle" tag has to exist in the project's tag list, or this assignment throws.
 			handle.tag = "Handle";
+			handles[index++] = handle;
 			
 		}
 		
@@ -33,8 +36,8 @@ public class VertHandler : MonoBehaviour
 	
 	void OnDisable()
 	{
-		// Removes every Handle-tagged object in the scene, not only this object's children.
-		GameObject[] go = GameObject.FindGameObjectsWithTag("Handle");
+		// Removes this object's own handles.
+		GameObject[] go = handles;
 		
 		foreach(GameObject g in go)
 		{
@@ -49,8 +52,6 @@ public class VertHandler : MonoBehaviour
 	
 	void Update()
 	{
-		handles = GameObject.FindGameObjectsWithTag("Handle");
-		
 		for(int i=0; i<verts.Length; i++)
 		{
 			// localPosition is in this object's space, undoing TransformPoint above, so it is a

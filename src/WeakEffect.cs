@@ -46,6 +46,7 @@ public class WeakEffect : TileEffect
             if (spawn)
             {
                 executed = true;
+                spawnMode = true;
                 // A tile loaded as destroyed skips the crumble markers by starting the count at
                 // its cap.
                 crumbleCount = 4;

@@ -78,6 +78,14 @@ public class HazardTests
 		t.Run("wait 5.7");
 
 		Assert.Equal(2, t.Tile(1, 1).TilePower);
+
+		// Saved while crumbled, it grows back in one wait once the save is continued.
+		t.Tile(1, 1).ApplyDamage(2, TileDirection.TILE_SOUTH);
+		t.Run("wait 2", "quit");
+		TestGame again = new TestGame(Scenes.STAGE, t.DataPath);
+		Assert.Equal(0, again.Tile(1, 1).TilePower);
+		again.Run("wait 4.5");
+		Assert.Equal(2, again.Tile(1, 1).TilePower);
 	}
 
 	[Fact]

@@ -197,6 +197,11 @@ public class StageTests
 
 		Assert.True(t.Tile(1, 6).SpriteRef.color.r > 0f);
 		Assert.Equal(0f, t.Tile(1, 0).SpriteRef.color.r);
+
+		// A lantern that burns out leaves its tiles dark.
+		t.Digger.LightStat.SetLightPercentage(0.001f);
+		t.Run("wait 2");
+		Assert.Equal(0f, t.Tile(1, 6).SpriteRef.color.r);
 	}
 
 	[Fact]

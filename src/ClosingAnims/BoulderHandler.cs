@@ -45,12 +45,15 @@ namespace ClosingAnims
 		{
 			yield return new WaitForSeconds(3.4f);
 
-			// Relative move of (-2, -2) over 1.5 s; the boulder object is destroyed at the end, so
-			// any tween still targeting it must not outlive it.
+			// Relative move of (-2, -2) over 1.5 s; the boulder object is destroyed at the end, with
+			// the looping rotation from StartAnim killed first so it does not outlive it.
 			HOTween.To(boulder.transform, 1.5f, new TweenParms()
 			           .Prop("position", new Vector3(-2f, -2f, 0f), true)
 			           .Ease(EaseType.Linear)
-			           .OnComplete(() => GameObject.Destroy(boulder.gameObject)));
+			           .OnComplete(() => {
+			               HOTween.Kill(boulder.transform);
+			               GameObject.Destroy(boulder.gameObject);
+			           }));
 
 			yield return null;
 		}
