@@ -76,11 +76,11 @@ public class AchievementManager
 
 	public static void PostEquipProgress(EquipmentHandler handler)
 	{
-		// Equipment levels are read from a slot-to-level map; a negative slot key stops the check
-		// before the fully-equipped report.
+		// Equipment levels are read from a slot-to-level map; a slot with no level yet (-1) stops
+		// the check before the fully-equipped report.
 		foreach(KeyValuePair<EquipmentSlot, int> kvp in handler.levels)
 		{
-			if((int) kvp.Key < 0)
+			if(kvp.Value < 0)
 				return;
 		}
 		SocialHelper.ReportAchievement(SocialConstants.A_AND_FULLY_EQUIPPED);

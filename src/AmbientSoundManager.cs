@@ -34,19 +34,17 @@ public class AmbientSoundManager: AudioManager {
 				return;
 		} else {
 			data = new AudioData();
-			data.title = title;
-			data.baseVolume = baseVolume;
-			// Each new id adds a component that is never removed here; Stop only stops it and
-			// drops the entry.
+			// Each new id adds a component, which Stop removes with the entry.
 			data.source = gameObject.AddComponent<AudioSource>();
 			audioEntries.Add(id, data);
 		}
+		// The title and baseVolume asked for now are the ones SetVolume and Unmute reuse.
+		data.title = title;
+		data.baseVolume = baseVolume;
 		
 		if(volume == VolumeLevel.OFF) {
 			data.source.volume = 0.0f;
 		} else {
-			// Uses the baseVolume passed in, but an existing entry keeps the stored baseVolume
-			// that Unmute reuses.
 			data.source.volume = baseVolume * volumeList[title];
 		}
 		
@@ -57,7 +55,7 @@ public class AmbientSoundManager: AudioManager {
 	
 	public void Play(string title, float baseVolume) {
 
-		GetComponent<AudioSource>().volume = baseVolume * volumeList[title];
+		GetComponent<AudioSource>().volume = (volume == VolumeLevel.OFF) ? 0.0f : baseVolume * volumeList[title];
 		
 		GetComponent<AudioSource>().loop = true;
 		GetComponent<AudioSource>().clip = Resources.Load(audioList[title]) as AudioClip;
@@ -89,6 +87,7 @@ public class AmbientSoundManager: AudioManager {
 			return;
 		
 		audioEntries[id].source.Stop();
+		Destroy(audioEntries[id].source);
 		audioEntries.Remove(id);
 
 	}

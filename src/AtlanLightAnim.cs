@@ -25,13 +25,13 @@ public class AtlanLightAnim : MonoBehaviour {
 		
 		revisions = 0;
 		
-		SunStart();
-		
-		// This runs after the first SunStart, so the first shaft uses the inspector values.
+		// Set before the first SunStart, so the first shaft uses the default range too.
 		if (rangeX1 == 0 || rangeX2 == 0) {
 			rangeX1 = -6;
 			rangeX2 = 5;
 		}
+		
+		SunStart();
 	}
 	
 	private void SunStart() {

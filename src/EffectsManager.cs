@@ -212,11 +212,10 @@ public class EffectsManager : MonoBehaviour
 
 	public static IEnumerator TileShake(StrataTile target, StrataTile origin, int digPow)
 	{		
-		// The yield only delays one frame and does not end the coroutine; the shake below still
-		// runs outside DigState.
+		// Outside DigState there is no shake.
 		if (!(Singleton<GameManager>.Instance.CurrentDigger.CurrentState is DigState))
 		{
-            yield return null;
+            yield break;
 		}
 
 		float shakeX = 0f;
@@ -274,7 +273,7 @@ public class EffectsManager : MonoBehaviour
 		GameObject cracks = tile.FindChild("Cracks").gameObject;
 		tk2dSprite sprite = cracks.GetComponent<tk2dSprite>(); 
 
-		if (val <= .25f && val >=0f)
+		if (val <= .25f)
 		{			
 			sprite.SetSprite("damage_cracks/3");
 		}
@@ -292,7 +291,7 @@ public class EffectsManager : MonoBehaviour
 	{		
 		if (!(Singleton<GameManager>.Instance.CurrentDigger.CurrentState is DigState))
 		{
-			yield return null;	
+			yield break;	
 		}
 
 		Vector3 tilePos = tile._transform.position;

@@ -578,9 +578,7 @@ public class SaveManager {
 		AddDataElement (writer, "DigSpeed", digger.DigSpeed.ToString ());
 		AddDataElement (writer, "DigPower", digger.DigPower.ToString ());
 		AddDataElement (writer, "MoveSpeed", digger.MoveSpeed.ToString ());
-		// MaxHp is written from Hp, so after loading, a damaged monster's maximum equals its
-		// current health.
-		AddDataElement (writer, "MaxHp", digger.Hp.ToString ());
+		AddDataElement (writer, "MaxHp", digger.MaxHp.ToString ());
 		AddDataElement (writer, "Hp", digger.Hp.ToString ());
 		AddDataElement (writer, "Row", digger.CurrentTile.Row.ToString ());
 		AddDataElement (writer, "Column", digger.CurrentTile.Col.ToString ());

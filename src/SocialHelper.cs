@@ -20,7 +20,7 @@ public class SocialHelper
 	/// methods drop calls while it is false.
 	/// </summary>
 	public static bool connected = false;
-	public static Dictionary<string, GPAchievement> andAchievements;
+	public static Dictionary<string, GPAchievement> andAchievements = new Dictionary<string, GPAchievement>();
 	public static Dictionary<string, AchievementTemplate> iosAchievements;
 	
 	// Social Sharing
@@ -43,8 +43,8 @@ public class SocialHelper
 
 	/// <summary>
 	/// Listeners must be added before connect() is called, so that a fast connection event is not
-	/// missed. If the player is already connected, no connect is attempted and player_connected may
-	/// never fire here.
+	/// missed. If the player is already connected, no connect is attempted and the connection is
+	/// taken up at once.
 	/// </summary>
 	public static void Init()
 	{
@@ -57,7 +57,9 @@ public class SocialHelper
 		
 		if(GooglePlayConnection.state != GPConnectionState.STATE_CONNECTED) {
 			SA_Singleton<GooglePlayConnection>.instance.connect();
-		} 
+		} else {
+			OnPlayerConnected();
+		}
 	}
 
 // submit a leaderboard
@@ -108,7 +110,7 @@ public class SocialHelper
 
 	/// <summary>
 	/// The cached dictionary is replaced only on success. If loading fails, the previous cache, or
-	/// null, stays in place.
+	/// the empty one, stays in place.
 	/// </summary>
 	private static void OnAchivmentsLoaded(CEvent e) {
 		Dictionary<string, GPAchievement> ach = new Dictionary<string, GPAchievement>();
@@ -141,8 +143,6 @@ public class SocialHelper
 	private static void OnAchivmentUpdated(CEvent e) {
 		GP_GamesResult result = e.data as GP_GamesResult;
 		Debug.Log("Achievment Updated Id: " + result.achievementId + "\n status: " + result.message);		
-		// andAchievements is null until the first successful load, so an update arriving before
-		// that throws here.
 		andAchievements[result.achievementId] = SA_Singleton<GooglePlayManager>.instance.GetAchievement(result.achievementId);
 	}
 
