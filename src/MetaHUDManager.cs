@@ -138,7 +138,7 @@ public class MetaHUDManager :  MonoBehaviour
 			// Turns saving off and clears saved data, tutorial markers, quest progress and
 			// completed strata. It then marks the game uninitialized and warps to "MetaLevel1" to
 			// start over.
-			listener.onPress += delegate(GameObject obj, bool pressed)
+			listener.onPress = delegate(GameObject obj, bool pressed)
 			{		
 				if (pressed)
 				{
@@ -178,7 +178,7 @@ public class MetaHUDManager :  MonoBehaviour
 		if (listener)
 		{			
 			// Follows the digger on press and hides the button on release.
-			listener.onPress += delegate(GameObject obj, bool pressed)
+			listener.onPress = delegate(GameObject obj, bool pressed)
 			{		
 				if (pressed)
 				{
@@ -206,7 +206,7 @@ public class MetaHUDManager :  MonoBehaviour
 		
 		if (listener)
 		{
-			listener.onPress += delegate(GameObject obj, bool pressed)
+			listener.onPress = delegate(GameObject obj, bool pressed)
 			{			
 				
 				if (pressed) //on press down
@@ -247,7 +247,7 @@ public class MetaHUDManager :  MonoBehaviour
 			
 			if (listener)
 			{
-				listener.onPress += delegate(GameObject obj, bool pressed)
+				listener.onPress = delegate(GameObject obj, bool pressed)
 				{			
 
 					if (pressed)
@@ -346,7 +346,7 @@ public class MetaHUDManager :  MonoBehaviour
 		
 		if (listener)
 		{
-			listener.onPress += delegate(GameObject obj, bool pressed)
+			listener.onPress = delegate(GameObject obj, bool pressed)
 			{			
 				
 				if (pressed) //on press down
@@ -379,7 +379,7 @@ public class MetaHUDManager :  MonoBehaviour
 		
 		if (listener)
 		{
-			listener.onPress += delegate(GameObject obj, bool pressed)
+			listener.onPress = delegate(GameObject obj, bool pressed)
 			{			
 				
 				if (pressed) //on press down
@@ -412,7 +412,7 @@ public class MetaHUDManager :  MonoBehaviour
 		
 		if (listener)
 		{
-			listener.onPress += delegate(GameObject obj, bool pressed)
+			listener.onPress = delegate(GameObject obj, bool pressed)
 			{			
 				
 				if (pressed) //on press down
@@ -443,7 +443,7 @@ public class MetaHUDManager :  MonoBehaviour
 		
 		if (listener)
 		{
-			listener.onPress += delegate(GameObject obj, bool pressed)
+			listener.onPress = delegate(GameObject obj, bool pressed)
 			{			
 				
 				if (pressed) //on press down
