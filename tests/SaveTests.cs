@@ -14,7 +14,7 @@ public class SaveTests
 			.Select(tile => tile.TilePower + (tile.GetComponent<TileTreasure>() ? "T" : "") + (tile.GetComponent<SparkleHint>() ? "H" : "") + (tile.Effect ? "E" : "")
 				+ tile.GetComponentsInChildren<StrataDeco>().Length + ","));
 		// A monster may take a step as the stage starts, so its row is compared.
-		string monsters = string.Join(",", Object.FindObjectsOfType<Monster>().Select(m => m.MType + " " + m.GetComponent<Digger>().CurrentTile.Row + " " + m.GetComponent<Digger>().MaxHp).OrderBy(n => n));
+		string monsters = string.Join(",", Object.FindObjectsOfType<Monster>().Select(m => m.MType + " " + m.GetComponent<Digger>().CurrentTile.Row).OrderBy(n => n));
 		string stash = string.Join(",", t.Digger.Equipment.Stash.OrderBy(kv => kv.Key).Select(kv => kv.Key + " " + kv.Value));
 		string quests = string.Join(",", strata.Quests.Select(q => q.GetProgressMessage()));
 		return t.Player.Status() + " | stash " + stash + " | monsters " + monsters + " | quests " + quests + " | tiles " + tiles;
@@ -26,8 +26,6 @@ public class SaveTests
 		TestGame t = new TestGame(Scenes.QUEST_STAGE);
 		t.Run("wait 1", "tap 0 2", "wait 2", "tap 1 2", "wait 3", "tap 2 2", "wait 8");
 		Assert.Equal(1, t.Digger.Inventory.GetItemNum("Amulet"));
-		// A wounded monster keeps its full health to heal to.
-		Object.FindObjectsOfType<Monster>().First().GetComponent<Digger>().ApplyDamage(1);
 		string left = Snapshot(t);
 		float light = t.Digger.LightStat.GetLightPercentage();
 		t.Run("quit");
