@@ -189,8 +189,6 @@ public class DigState: CharacterState {
 	
 	private void DigEffects() {
 		
-		Digger digger = this.digger;
-		
 		// No effects when energy is gone; PlayAnim plays DrillFail instead.
 		if(digger.Durability == 0) {
 			return;

@@ -78,7 +78,7 @@ public class Monster : MonoBehaviour
 
 	void InitTreasure()
 	{
-		TileTreasure tileTreasure = this.GetComponent<TileTreasure>() as TileTreasure;
+		TileTreasure tileTreasure = this.GetComponent<TileTreasure>();
 		if (tileTreasure != null)
 			treasure = TreasureCommandResolver.GetCommand(tileTreasure.CommandName, tileTreasure.ParamList);
 	}

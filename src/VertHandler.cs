@@ -37,9 +37,7 @@ public class VertHandler : MonoBehaviour
 	void OnDisable()
 	{
 		// Removes this object's own handles.
-		GameObject[] go = handles;
-		
-		foreach(GameObject g in go)
+		foreach(GameObject g in handles)
 		{
 			// Destroy is not allowed outside play mode, so edit-mode cleanup needs
 			// DestroyImmediate.
