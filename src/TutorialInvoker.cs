@@ -40,11 +40,11 @@ public class TutorialInvoker : MonoBehaviour
 		GameObject tutorial = null;
 		if(GameManager.Instance.CurrentStrata.metaLevel)
 		{
-			tutorial = GameManager.Instance.MetaHud.AddNewPanel((GameObject) Resources.Load(TUTORIAL_PREFAB)) as GameObject;
+			tutorial = GameManager.Instance.MetaHud.AddNewPanel((GameObject) Resources.Load(TUTORIAL_PREFAB));
 		}
 		else
 		{
-			tutorial = GameManager.Instance.StrataHud.AddNewPanel((GameObject) Resources.Load(TUTORIAL_PREFAB)) as GameObject;
+			tutorial = GameManager.Instance.StrataHud.AddNewPanel((GameObject) Resources.Load(TUTORIAL_PREFAB));
 		}
 
 		tutorialPanel = tutorial.GetComponent<TutorialPanel>();
